@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.ootii.Helpers;
 using DarkTonic.MasterAudio;
 
 /// <summary>

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
-using SG;
 using RENNOTIA.Debugging;
-using SG.Save;
-using SG.Utility;
+using RENNOTIA.Save;
 using com.ootii.Messages;
 using DarkTonic.MasterAudio;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SG;
-using SG.Save;
+using RENNOTIA.Save;
 
 /// <summary>
 /// This holds per-player quest progress, keyed by quest ID.

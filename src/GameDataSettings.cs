@@ -1,7 +1,5 @@
 using UnityEngine;
-using SG;
-using SG.Save;
-using SG.Utility;
+using RENNOTIA.Save;
 using DarkTonic.MasterAudio;
 using Galtevel;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SG.Save;
+using RENNOTIA.Save;
 
 /// <summary>
 /// This holds the player's learned spells with their levels, and four spell slots.
