@@ -1,6 +1,7 @@
 using DG.Tweening;
 using DarkTonic.MasterAudio;
 using RENNOTIA.SceneManager;
+using SceneManager = RENNOTIA.SceneManager;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;

@@ -51,13 +51,17 @@ public class Overlay_TopBar : UIScreen
     }
 
     /// <summary>
-    /// The bar starts out with the saved player data.
+    /// The bar starts out with the player data, once there is some.
     /// </summary>
     [HideInInspector]
     public override void OnLoaded()
     {
         base.OnLoaded();
-        UpdateAll(true);
+
+        if (GameDataMain.PlayerData != null)
+        {
+            UpdateAll(true);
+        }
     }
 
     public void UpdateAll(bool immediate)

@@ -24,6 +24,7 @@ namespace RENNOTIA.SceneManager
         /// unloads the ones that are not persistent.
         /// </summary>
         private List<string> m_loadedScenes = new List<string>();
+        private HashSet<string> m_scenesLoading = new HashSet<string>();
 
         public static Manager Instance { get { return s_instance; } }
 
@@ -159,12 +160,22 @@ namespace RENNOTIA.SceneManager
         /// </summary>
         public IEnumerator LoadSceneCoroutine( string sceneName )
         {
+            // A load of the same scene already under way is waited for, not repeated.
+            while( m_scenesLoading.Contains( sceneName ) )
+                yield return null;
+
             if( UnitySceneManager.GetSceneByName( sceneName ).isLoaded )
                 yield break;
 
+            // The engine returns no operation, and logs an error, for a scene it does not know.
             AsyncOperation operation = UnitySceneManager.LoadSceneAsync( sceneName, LoadSceneMode.Additive );
+            if( operation == null )
+                yield break;
+
+            m_scenesLoading.Add( sceneName );
             while( !operation.isDone )
                 yield return null;
+            m_scenesLoading.Remove( sceneName );
 
             if( !m_loadedScenes.Contains( sceneName ) )
                 m_loadedScenes.Add( sceneName );
@@ -189,7 +200,7 @@ namespace RENNOTIA.SceneManager
             m_loadedScenes.Remove( sceneName );
 
             AsyncOperation operation = UnitySceneManager.UnloadSceneAsync( sceneName );
-            while( !operation.isDone )
+            while( operation != null && !operation.isDone )
                 yield return null;
         }
 
