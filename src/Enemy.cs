@@ -519,6 +519,7 @@ public class Enemy : MonoBehaviour
 
     public void OnDieAnimFinished()
     {
+        Despawn();
     }
     #endregion
 

@@ -199,7 +199,7 @@ public class GameDataInventory
     /// <summary>
     /// The default weapon until the save names another owned one.
     /// </summary>
-    public string EquippedWeaponID
+    private string EquippedWeaponID
     {
         get
         {

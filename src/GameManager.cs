@@ -259,9 +259,6 @@ public class GameManager : MonoBehaviour
     //------------------------------------------------------------------------
     public void OnEnemyKilled(Enemy enemy)
     {
-        // Removed from the manager first, before stats and loot read the enemy.
-        m_enemyManager.RemoveEnemy(enemy);
-
         if (enemy.IsBoss)
         {
             // Boss rewards overwrite rather than add, so only one boss per battle is counted.
@@ -293,6 +290,9 @@ public class GameManager : MonoBehaviour
         {
             m_questsManager.IncrementProgress("progressive_quest21", 1);
         }
+
+        // Removed from the manager after the effects count is read, since removal clears them.
+        m_enemyManager.RemoveEnemy(enemy);
 
         m_lootsManager.OnEnemyKilled(enemy);
         m_lastKilledEnemy = enemy;
