@@ -9,10 +9,6 @@ using RENNOTIA.Save;
 public class GameDataInventory
 {
     public const int POTION_SLOTS = 2;
-    /// <summary>
-    /// A new player gets a few of each potion to try them out.
-    /// </summary>
-    public const int STARTING_POTION_QUANTITY = 3;
 
     // Player.
     private GameDataPlayer m_playerData;
@@ -70,9 +66,7 @@ public class GameDataInventory
         for (int i = 0; i < potionDefs.Length; i++)
         {
             ItemPotionDef potionDef = potionDefs[i] as ItemPotionDef;
-            InventoryItem potion = new InventoryItem(potionDef, true);
-            potion.Quantity = STARTING_POTION_QUANTITY;
-            m_potions[potionDef.ID] = potion;
+            m_potions[potionDef.ID] = new InventoryItem(potionDef, true);
         }
 
         m_potionSlots = new InventoryItem[POTION_SLOTS];
