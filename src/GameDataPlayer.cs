@@ -231,8 +231,8 @@ public class GameDataPlayer
     }
 
     /// <summary>
-    /// At most one level is gained per call. Any leftover experience stays in the new level even if
-    /// it already exceeds that level's requirement.
+    /// At most one level is gained per call, and none past MAX_PLAYER_LEVEL. Any leftover experience
+    /// stays in the new level even if it already exceeds that level's requirement.
     /// </summary>
     public void AddExperience(int experience)
     {
@@ -241,7 +241,7 @@ public class GameDataPlayer
         // The requirement for the current level sits at index level minus 1.
         int requiredXP = m_levelExperiences[m_playerLevel - 1];
 
-        if (m_playerExperience >= requiredXP)
+        if (m_playerLevel < MAX_PLAYER_LEVEL && m_playerExperience >= requiredXP)
         {
             m_playerLevel++;
             m_attributePoints++;

@@ -120,13 +120,12 @@ public class GameDataSettings
 
         // The property setters push the values to MasterAudio and the music players. Assigning the
         // fields alone would only change stored state.
-        IsMusicMuted = m_isMusicMuted; // Set music muted value.
-        IsSfxMuted = m_isSfxMuted; // Set SFX muted value.
-
-        // Volume is applied after mute. As a result, SFXVolume sets MasterVolumeLevel to
-        // m_sfxVolume even when sound effects were loaded as muted.
         MusicVolume = m_musicVolume; // Set music value.
         SFXVolume = m_sfxVolume; // Set SFX value.
+
+        // Mute is applied after volume, so sound effects loaded as muted stay at level 0.
+        IsMusicMuted = m_isMusicMuted; // Set music muted value.
+        IsSfxMuted = m_isSfxMuted; // Set SFX muted value.
     }
 
     public void Save(SaveFile saveFile)

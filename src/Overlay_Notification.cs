@@ -51,10 +51,10 @@ public class Overlay_Notification : UIScreen
             m_timeElapsed += Time.unscaledDeltaTime;
             if(m_timeElapsed >= m_timeToStay)
             {
-                Close();
                 // This flag stops Close from being called again on later frames while the dialog
-                // is hiding.
+                // is hiding. It is set first, as a next notification may be shown within Close.
                 m_closing = true;
+                Close();
             }
         }
     }
@@ -98,9 +98,8 @@ public class Overlay_Notification : UIScreen
 
     public override void OnHideComplete()
     {
-        // All static content and the mute flag are cleared, so each notification has to be set up
-        // again.
-        s_muteSound = false;
+        // All static content is cleared, so each notification has to be set up again. The mute flag
+        // stays until UnmuteSoundEffect.
         s_title = null;
         s_description = null;
         s_sprite = null;

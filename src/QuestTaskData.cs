@@ -42,13 +42,14 @@ public class QuestTaskData : QuestData
 	/// </summary>
 	public override void IncrementProgress(int progressValue)
 	{
+        m_isCompleted = true;
         m_state = EState.Completed;
 	}
 
     public override int GetCurrentValue()
     {
-        // The current value comes from the saved completion flag, not from the quest state. The
-        // target is 1, so progress is 0 or 1.
+        // The current value comes from the saved completion flag. The target is 1, so progress is
+        // 0 or 1.
         return m_isCompleted ? 1 : 0;
     }
 

@@ -399,8 +399,10 @@ public class QuestsManager : MonoBehaviour
 
     private void OnLevelUpDialogClosed()
     {
-        // The main menu is shown on close whether or not it was open before the dialog.
-        RENNOTIA.SceneManager.Manager.ShowScene("s_main_menu_screen", false);
+        if (m_restoreMainMenu)
+        {
+            RENNOTIA.SceneManager.Manager.ShowScene("s_main_menu_screen", false);
+        }
         m_restoreMainMenu = false;
     }
     /// <summary>
