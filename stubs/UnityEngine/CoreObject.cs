@@ -472,7 +472,9 @@ namespace UnityEngine
         private GameObject CloneShape( Transform parent, Dictionary<object, object> map, List<KeyValuePair<GameObject, GameObject>> pairs )
         {
             var go = new GameObject( name, false );
-            go.m_activeSelf = m_activeSelf;
+            // Inactive while it is put together, so parenting it wakes nothing before its components
+            // and fields are there; Clone activates the finished copy.
+            go.m_activeSelf = false;
             go.tag = tag;
             go.layer = layer;
             go.isStatic = isStatic;
@@ -488,6 +490,7 @@ namespace UnityEngine
                 map[m_components[i]] = go.AddComponentInternal( m_components[i].GetType() );
             foreach( Transform child in transform.m_children )
                 child.gameObject.CloneShape( go.transform, map, pairs );
+            go.m_activeSelf = m_activeSelf;
             return go;
         }
         #endregion
