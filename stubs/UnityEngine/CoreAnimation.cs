@@ -8,7 +8,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
     [Serializable]
     public class AnimationEvent
@@ -40,12 +39,10 @@ namespace UnityEngine
         public AnimationClip clip;
         public float speed = 1f;
         public float time;
-        public float weight = 1f;
         public bool enabled;
         public WrapMode wrapMode;
 
         public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0f ? time / length : 1f; } set { time = value * length; } }
     }
 
     public class Animation : Behaviour, IEnumerable
@@ -58,8 +55,6 @@ namespace UnityEngine
         private static readonly List<Animation> s_all = new List<Animation>();
 
         public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
-        public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
-        public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
         public bool isPlaying { get { return States.Exists( s => s.m_playing ); } }
 
         private List<AnimationState> States
@@ -79,7 +74,6 @@ namespace UnityEngine
         }
 
         public AnimationState this[string name] { get { return States.Find( s => s.name == name ); } }
-        public int GetClipCount() { return States.Count; }
         public AnimationClip GetClip( string name ) { return this[name]?.clip; }
         public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
 
@@ -93,8 +87,7 @@ namespace UnityEngine
         }
 
         public bool Play() { return m_Animation != null && Play( m_Animation.name ); }
-        public bool Play( PlayMode mode ) { return Play(); }
-        public bool Play( string animation, PlayMode mode = PlayMode.StopSameLayer )
+        public bool Play( string animation )
         {
             AnimationState state = this[animation];
             if( state == null || !isActiveAndEnabled )
@@ -108,12 +101,9 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade( string animation, float fadeLength = 0.3f ) { Play( animation ); }
         public bool IsPlaying( string name ) { AnimationState s = this[name]; return s != null && s.m_playing; }
         public void Stop() { foreach( AnimationState s in States ) s.m_playing = s.enabled = false; }
         public void Stop( string name ) { AnimationState s = this[name]; if( s != null ) s.m_playing = s.enabled = false; }
-        public void Rewind() { foreach( AnimationState s in States ) s.time = 0f; }
-        public void Sample() {}
 
         internal override void SendEnable()
         {

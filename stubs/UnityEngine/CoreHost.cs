@@ -70,12 +70,11 @@ namespace UnityEngine
             foreach( MonoBehaviour b in LiveBehaviours() )
                 if( b.m_started && b.isActiveAndEnabled && !b.m_destroyed )
                     SendTo( b, "Update" );
-            ResumeCoroutines( false );
+            ResumeCoroutines();
             Animation.AdvanceAll();
             foreach( MonoBehaviour b in LiveBehaviours() )
                 if( b.m_started && b.isActiveAndEnabled && !b.m_destroyed )
                     SendTo( b, "LateUpdate" );
-            ResumeCoroutines( true );
             ProcessDestroys();
             InFrame = false;
         }
@@ -100,7 +99,7 @@ namespace UnityEngine
             return done();
         }
 
-        /// <summary>A tap at a screen point: pressed in the next frame, released in the one after.</summary>
+        /// <summary>A tap at a screen point, pressed in the next frame; taps queued together come a frame apart.</summary>
         public static void Tap( Vector2 screenPosition ) { Input.QueueTap( screenPosition ); }
 
         /// <summary>Sends OnApplicationPause to every script, as the player does when the app goes to the background.</summary>
@@ -122,11 +121,11 @@ namespace UnityEngine
             return s_behaviours.ToArray();
         }
 
-        private static void ResumeCoroutines( bool endOfFrame )
+        private static void ResumeCoroutines()
         {
             foreach( MonoBehaviour b in LiveBehaviours() )
                 foreach( Coroutine co in b.m_coroutines.ToArray() )
-                    if( co.IsReady( endOfFrame ) )
+                    if( co.IsReady() )
                         co.Step();
         }
 
@@ -254,9 +253,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         public static float timeScale { get { return s_timeScale; } set { s_timeScale = Mathf.Max( 0f, value ); } }
 
@@ -277,66 +273,29 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-    }
-
-    public enum KeyCode { None, Escape = 27, Space = 32 }
-
-    /// <summary>A tap from the host is seen as a touch and as the left mouse button.</summary>
+    /// <summary>A tap from the host is seen as the left mouse button pressed for one frame.</summary>
     public static class Input
     {
         private static readonly Queue<Vector2> s_pending = new Queue<Vector2>();
-        private static bool s_down, s_up, s_held;
+        private static bool s_down;
         private static Vector2 s_position;
 
         public static Vector3 mousePosition { get { return s_position; } }
-        public static bool touchSupported { get { return true; } }
-        public static int touchCount { get { return s_down || s_up ? 1 : 0; } }
-        public static Touch GetTouch( int index )
-        {
-            return new Touch { fingerId = 0, position = s_position, phase = s_down ? TouchPhase.Began : TouchPhase.Ended, tapCount = 1 };
-        }
-        public static Touch[] touches { get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch( 0 ) }; } }
         public static bool GetMouseButtonDown( int button ) { return button == 0 && s_down; }
-        public static bool GetMouseButtonUp( int button ) { return button == 0 && s_up; }
-        public static bool GetMouseButton( int button ) { return button == 0 && s_held; }
-        public static bool GetKeyDown( KeyCode key ) { return false; }
-        public static bool anyKeyDown { get { return s_down; } }
 
         internal static void QueueTap( Vector2 position ) { s_pending.Enqueue( position ); }
 
         internal static void BeginFrame()
         {
+            s_down = !s_down && s_pending.Count > 0;
             if( s_down )
-            {
-                s_down = false;
-                s_held = false;
-                s_up = true;
-            }
-            else if( s_pending.Count > 0 )
-            {
                 s_position = s_pending.Dequeue();
-                s_down = true;
-                s_held = true;
-                s_up = false;
-            }
-            else
-            {
-                s_up = false;
-            }
         }
 
         internal static void ResetInput()
         {
             s_pending.Clear();
-            s_down = s_up = s_held = false;
+            s_down = false;
         }
     }
 }

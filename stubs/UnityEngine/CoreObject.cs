@@ -21,7 +21,6 @@ namespace UnityEngine
         internal bool m_destroyed;
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
-        public int GetInstanceID() { return m_instanceID; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         #region Lifetime
@@ -66,7 +65,6 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { T[] all = FindObjectsOfType<T>(); return all.Length > 0 ? all[0] : null; }
-        public static Object FindObjectOfType( Type type ) { Object[] all = FindObjectsOfType( type ); return all.Length > 0 ? all[0] : null; }
         public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll( FindObjectsOfType( typeof( T ) ), o => (T)o ); }
         public static Object[] FindObjectsOfType( Type type )
         {
@@ -369,8 +367,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>() { var list = new List<T>(); Collect( list, false, true ); return list.ToArray(); }
-        public Component[] GetComponents( Type type ) { return m_components.FindAll( c => !c.m_destroyed && type.IsInstanceOfType( c ) ).ToArray(); }
 
         public T GetComponentInChildren<T>( bool includeInactive = false ) { var list = new List<T>(); Collect( list, true, includeInactive, true ); return list.Count > 0 ? list[0] : default( T ); }
         public T[] GetComponentsInChildren<T>( bool includeInactive = false ) { var list = new List<T>(); Collect( list, true, includeInactive ); return list.ToArray(); }
@@ -509,7 +505,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public Component GetComponent( Type type ) { return m_gameObject.GetComponent( type ); }
-        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>( bool includeInactive = false ) { return m_gameObject.GetComponentInChildren<T>( includeInactive ); }
         public T[] GetComponentsInChildren<T>( bool includeInactive = false ) { return m_gameObject.GetComponentsInChildren<T>( includeInactive ); }
         public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
@@ -617,20 +612,6 @@ namespace UnityEngine
             return StartCoroutine( (IEnumerator)m.Invoke( this, m.GetParameters().Length == 0 ? null : new[] { value } ) );
         }
 
-        public void StopCoroutine( Coroutine routine ) { if( routine != null ) routine.Stop(); }
-        public void StopCoroutine( IEnumerator routine )
-        {
-            foreach( Coroutine co in m_coroutines.ToArray() )
-                if( co.m_stack.Count > 0 && co.m_stack.ToArray()[co.m_stack.Count - 1] == routine )
-                    co.Stop();
-        }
-        public void StopCoroutine( string methodName )
-        {
-            foreach( Coroutine co in m_coroutines.ToArray() )
-                if( co.m_methodName == methodName )
-                    co.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach( Coroutine co in m_coroutines.ToArray() )
@@ -640,8 +621,6 @@ namespace UnityEngine
 
         public void Invoke( string methodName, float time ) { StartCoroutine( InvokeLater( methodName, time ) ); }
         private IEnumerator InvokeLater( string methodName, float time ) { yield return new WaitForSeconds( time ); Host.SendTo( this, methodName ); }
-
-        public static void print( object message ) { Debug.Log( message ); }
     }
 
     public class YieldInstruction {}
@@ -652,33 +631,20 @@ namespace UnityEngine
         public WaitForSeconds( float seconds ) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float m_Seconds;
-        public WaitForSecondsRealtime( float seconds ) { m_Seconds = seconds; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction {}
-
     /// <summary>A running coroutine: a stack of IEnumerators, the innermost on top.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_owner;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
-        internal readonly string m_methodName;
         internal bool m_done;
         private object m_waitFor;
         private float m_resumeTime;
-        private bool m_realtime;
         private int m_resumeFrame;
 
         internal Coroutine( MonoBehaviour owner, IEnumerator routine )
         {
             m_owner = owner;
             m_stack.Push( routine );
-            string typeName = routine.GetType().Name;
-            if( typeName.StartsWith( "<" ) )
-                m_methodName = typeName.Substring( 1, typeName.IndexOf( '>' ) - 1 );
         }
 
         internal void Stop()
@@ -688,19 +654,16 @@ namespace UnityEngine
             m_owner.m_coroutines.Remove( this );
         }
 
-        internal bool IsReady( bool endOfFrame )
+        internal bool IsReady()
         {
             if( m_done )
-                return false;
-            if( endOfFrame != m_waitFor is WaitForEndOfFrame )
                 return false;
             if( Time.frameCount < m_resumeFrame )
                 return false;
             switch( m_waitFor )
             {
                 case WaitForSeconds _:
-                case WaitForSecondsRealtime _:
-                    return ( m_realtime ? Time.unscaledTime : Time.time ) >= m_resumeTime;
+                    return Time.time >= m_resumeTime;
                 case Coroutine co:
                     return co.m_done;
                 case AsyncOperation op:
@@ -742,16 +705,8 @@ namespace UnityEngine
                 m_waitFor = current;
                 m_resumeFrame = Time.frameCount + 1;
                 if( current is WaitForSeconds w )
-                {
-                    m_realtime = false;
                     m_resumeTime = Time.time + w.m_Seconds;
-                }
-                else if( current is WaitForSecondsRealtime r )
-                {
-                    m_realtime = true;
-                    m_resumeTime = Time.unscaledTime + r.m_Seconds;
-                }
-                if( current is Coroutine || current is AsyncOperation || current is WaitForEndOfFrame )
+                if( current is Coroutine || current is AsyncOperation )
                     m_resumeFrame = Time.frameCount;
                 return;
             }

@@ -41,31 +41,7 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        [SerializeField] private Vector3 m_Center = Vector3.zero;
-        [SerializeField] private float m_Radius = 0.5f;
-
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public float radius { get { return m_Radius; } set { m_Radius = value; } }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float r = m_Radius * Mathf.Max( Mathf.Abs( s.x ), Mathf.Abs( s.y ), Mathf.Abs( s.z ) );
-                return new Bounds( transform.TransformPoint( m_Center ), Vector3.one * r * 2f );
-            }
-        }
-    }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic = true;
-        public bool useGravity;
-        public Vector3 velocity;
-    }
+    public class Rigidbody : Component {}
 
     public static class Physics
     {

@@ -15,16 +15,11 @@ namespace UnityEngine
     {
         internal Action m_work;
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             m_work?.Invoke();
             isDone = true;
-            completed?.Invoke( this );
         }
     }
 
@@ -74,7 +69,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static Object Load( string path ) { return Load( path, typeof( Object ) ); }
         public static T Load<T>( string path ) where T : Object { return (T)Load( path, typeof( T ) ); }
         public static Object Load( string path, Type systemTypeInstance )
         {
@@ -185,7 +179,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_data?.m_name; } }
         public bool isLoaded { get { return m_data != null && m_data.m_loaded; } }
-        public int rootCount { get { return m_data == null ? 0 : m_data.m_roots.Count; } }
         public bool IsValid() { return m_data != null; }
         public GameObject[] GetRootGameObjects() { return m_data == null ? new GameObject[0] : m_data.m_roots.ToArray(); }
         public override bool Equals( object other ) { return other is Scene s && s.m_data == m_data; }
@@ -205,11 +198,6 @@ namespace UnityEngine.SceneManagement
 
         internal static Scene s_dontDestroyOnLoad { get { return new Scene( s_dontDestroyOnLoadData ); } }
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-
-        public static int sceneCount { get { return s_loaded.Count; } }
-        public static Scene GetSceneAt( int index ) { return new Scene( s_loaded[index] ); }
         public static Scene GetActiveScene() { return new Scene( s_active ); }
         public static bool SetActiveScene( Scene scene ) { if( !scene.isLoaded ) return false; s_active = scene.m_data; return true; }
         public static Scene GetSceneByName( string name ) { return new Scene( s_loaded.Find( s => s.m_name == name ) ); }
@@ -256,7 +244,6 @@ namespace UnityEngine.SceneManagement
                 foreach( GameObject root in data.m_roots.ToArray() )
                     if( !root.m_destroyed )
                         root.Activate();
-                sceneLoaded?.Invoke( new Scene( data ), mode );
             };
             s_pending.Add( op );
             return op;
@@ -272,7 +259,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync( Scene scene ) { return UnloadSceneAsync( scene.name ); }
 
         private static void Unload( SceneData data )
         {
@@ -283,7 +269,6 @@ namespace UnityEngine.SceneManagement
             data.m_loaded = false;
             if( s_active == data )
                 s_active = s_loaded.Find( s => s != s_dontDestroyOnLoadData ) ?? new SceneData { m_name = "Untitled", m_loaded = true };
-            sceneUnloaded?.Invoke( new Scene( data ) );
         }
 
         internal static void ProcessOperations()

@@ -41,7 +41,6 @@ namespace UnityEngine
         public int childCount { get { return m_children.Count; } }
         public Transform GetChild( int index ) { return m_children[index]; }
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
-        public bool IsChildOf( Transform other ) { for( Transform t = this; t != null; t = t.m_parent ) if( t == other ) return true; return false; }
 
         public void SetParent( Transform newParent ) { SetParent( newParent, true ); }
 
@@ -89,8 +88,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public void SetAsLastSibling() { if( m_parent != null ) { m_parent.m_children.Remove( this ); m_parent.m_children.Add( this ); } }
         #endregion
 
         #region Local and world values
@@ -98,7 +95,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
         public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = Quaternion.Normalize( value ); } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-        public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler( value ); } }
 
         public Vector3 position
         {
@@ -114,17 +110,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler( value ); } }
 
-        public Vector3 lossyScale
-        {
-            get
-            {
-                Vector3 s = m_localScale;
-                for( Transform t = m_parent; t != null; t = t.m_parent )
-                    s = Vector3.Scale( s, t.m_localScale );
-                return s;
-            }
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -139,21 +124,10 @@ namespace UnityEngine
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation( value ); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
-
-        public Vector3 TransformPoint( Vector3 p ) { return localToWorldMatrix.MultiplyPoint3x4( p ); }
-        public Vector3 InverseTransformPoint( Vector3 p ) { return worldToLocalMatrix.MultiplyPoint3x4( p ); }
-        public Vector3 TransformDirection( Vector3 d ) { return rotation * d; }
-        public Vector3 InverseTransformDirection( Vector3 d ) { return Quaternion.Inverse( rotation ) * d; }
         #endregion
 
         #region Movement
 
-        public void Translate( Vector3 translation ) { position += rotation * translation; }
-        public void Translate( Vector3 translation, Space relativeTo ) { position += relativeTo == Space.World ? translation : rotation * translation; }
-        public void Rotate( Vector3 eulers ) { m_localRotation = m_localRotation * Quaternion.Euler( eulers ); }
-        public void Rotate( float x, float y, float z ) { Rotate( new Vector3( x, y, z ) ); }
-        public void Rotate( Vector3 eulers, Space relativeTo ) { if( relativeTo == Space.Self ) Rotate( eulers ); else rotation = Quaternion.Euler( eulers ) * rotation; }
-        public void LookAt( Transform target ) { LookAt( target.position, Vector3.up ); }
         public void LookAt( Vector3 worldPosition ) { LookAt( worldPosition, Vector3.up ); }
         public void LookAt( Vector3 worldPosition, Vector3 worldUp )
         {
@@ -163,6 +137,4 @@ namespace UnityEngine
         }
         #endregion
     }
-
-    public enum Space { World, Self }
 }

@@ -37,7 +37,6 @@ namespace RENNOTIA.Animations
 
                     elapsed += Time.unscaledDeltaTime * speed;
                     state.time = Mathf.Min( elapsed, state.length );
-                    animation.Sample();
                 }
 
                 if( animation != null )
