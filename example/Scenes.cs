@@ -312,12 +312,14 @@ public static partial class Example
         // The battle starts once the loading screen has shown the battlefield.
         Host.SetField( scene.GetComponent<SceneController>(), "m_onShowComplete", Event( manager, "StartNewGame" ) );
 
-        // The battle screen: the pause button.
+        // The battle screen: the pause button and a potion button a slot.
         GameObject hud = Child( root, "BattleHUD" );
         Add<Canvas>( hud );
         Add<GraphicRaycaster>( hud );
         var showPause = Add<ShowScene>( hud, "m_sceneName", PauseMenu );
         Btn( hud.transform, "Pause", manager, "PauseGame", showPause, "Show" );
+        for( int slot = 0; slot < GameDataInventory.POTION_SLOTS; slot++ )
+            Btn( hud.transform, "Potion" + slot ).onClick.AddPersistentListener( ranger, "UsePotion", slot );
     }
     #endregion
 }

@@ -43,6 +43,24 @@ public abstract class ExampleTest : EngineTest
 public class BattleTests : ExampleTest
 {
     [Fact]
+    public void ThePotionButtonDrinksTheEquippedPotionForItsTime()
+    {
+        Example.WaitForMenu();
+        InventoryItem strength = Data.Inventory.GetAllPotionItems()["potion_damage"];
+        strength.Quantity = 1;
+        Data.Inventory.EquipPotion( strength, 0 );
+        Example.StartBattle();
+
+        Assert.True( Example.Press( Example.GameplayScene, "Potion0" ) );
+        Assert.True( GameManager.Player.IsDamagePotionApplied() );
+        Assert.Equal( 0, strength.Quantity );
+        Assert.Null( Data.Inventory.GetEquippedPotion( 0 ) );
+        Example.Play( () => false, 16f, false );
+        Assert.True( GameManager.IsGameRunning );
+        Assert.False( GameManager.Player.IsDamagePotionApplied() );
+    }
+
+    [Fact]
     public void WinningADayRewardsThePlayerAndMovesToTheNextDay()
     {
         Example.StartBattle();
