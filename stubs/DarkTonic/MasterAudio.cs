@@ -25,8 +25,6 @@ namespace DarkTonic.MasterAudio
     /// </summary>
     public class PlaySoundResult
     {
-        /// <summary>True when a clip started, or was scheduled to start after the delay.</summary>
-        public bool SoundPlayed { get; internal set; }
     }
 
     /// <summary>
@@ -156,9 +154,8 @@ namespace DarkTonic.MasterAudio
 
         public static PlaySoundResult PlaySound(string sType, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f)
         {
-            PlaySoundResult result = new PlaySoundResult();
-            result.SoundPlayed = StartVoice(sType, null, false, volumePercentage, pitch, delaySoundTime) != null;
-            return result;
+            StartVoice(sType, null, false, volumePercentage, pitch, delaySoundTime);
+            return new PlaySoundResult();
         }
 
         public static bool PlaySound3DAtTransformAndForget(string sType, Transform sourceTrans, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f)

@@ -6,9 +6,8 @@ namespace UnityEngine.Advertisements
 {
     public enum ShowResult
     {
-        Failed,
-        Skipped,
-        Finished
+        Failed = 0,
+        Finished = 2
     }
 
     public class ShowOptions
@@ -22,21 +21,18 @@ namespace UnityEngine.Advertisements
         /// <summary>Host side: whether an ad is ready to show (none is, unless set).</summary>
         public static bool s_readyForTests;
 
-        /// <summary>Host side: the outcome a shown ad reports (the viewer watched it to the end, unless set).</summary>
-        public static ShowResult s_resultForTests = ShowResult.Finished;
-
         public static bool IsReady()
         {
             return s_readyForTests;
         }
 
         /// <summary>
-        /// "Shows" the ad at once: the callback gets the host's chosen outcome when an ad is ready,
-        /// Failed otherwise.
+        /// "Shows" the ad at once: the callback gets Finished (the viewer watched it to the end) when
+        /// an ad is ready, Failed otherwise.
         /// </summary>
         public static void Show(string placementId, ShowOptions showOptions)
         {
-            ShowResult result = s_readyForTests ? s_resultForTests : ShowResult.Failed;
+            ShowResult result = s_readyForTests ? ShowResult.Finished : ShowResult.Failed;
             if (showOptions != null && showOptions.resultCallback != null)
             {
                 showOptions.resultCallback(result);

@@ -1,22 +1,17 @@
 // Stand-in for the Fabric analytics and crash-report services (Fabric.Answers, Fabric.Crashlytics),
-// not the real services: nothing is sent anywhere; calls are recorded for the host to read.
+// not the real services: nothing is sent anywhere; Crashlytics calls are recorded for the host to read.
 using System.Collections.Generic;
 
 namespace Fabric.Answers
 {
     public class Answers
     {
-        /// <summary>Host side: every level event logged, in order, such as "start Day 3" or "end Day 3 success=True".</summary>
-        public static readonly List<string> s_loggedEvents = new List<string>();
-
         public static void LogLevelStart(string level, Dictionary<string, object> customAttributes = null)
         {
-            s_loggedEvents.Add("start " + level);
         }
 
         public static void LogLevelEnd(string level, double? score = null, bool? success = null, Dictionary<string, object> customAttributes = null)
         {
-            s_loggedEvents.Add("end " + level + (score.HasValue ? " score=" + score.Value : "") + (success.HasValue ? " success=" + success.Value : ""));
         }
     }
 }

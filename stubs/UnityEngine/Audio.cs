@@ -31,8 +31,8 @@ namespace UnityEngine
 
     /// <summary>
     /// Plays clips on the DSP clock. isPlaying holds from the scheduled start until clip.length / pitch
-    /// has passed (for ever when looping), and while a PlayOneShot clip lasts; Pause holds the clock
-    /// for this source and UnPause shifts the schedule by the time spent paused.
+    /// has passed (for ever when looping); Pause holds the clock for this source and UnPause shifts
+    /// the schedule by the time spent paused.
     /// </summary>
     public class AudioSource : Behaviour
     {
@@ -40,7 +40,6 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private bool m_Loop;
-        [SerializeField] private bool m_Mute;
         [SerializeField] private bool m_PlayOnAwake = true;
 
         [NonSerialized] private bool m_playing;
@@ -50,7 +49,6 @@ namespace UnityEngine
         /// <summary>Seconds of DSP time one pass of the clip takes, fixed when it starts.</summary>
         [NonSerialized] private double m_passLength;
         [NonSerialized] private double m_pauseDsp;
-        [NonSerialized] private double m_oneShotEnd = double.NegativeInfinity;
         [NonSerialized] private float m_pendingTime;
 
         #region Properties
@@ -59,8 +57,6 @@ namespace UnityEngine
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01( value ); } }
         public float pitch { get { return m_Pitch; } set { m_Pitch = Mathf.Clamp( value, -3f, 3f ); } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 
         public bool isPlaying
         {
@@ -69,8 +65,6 @@ namespace UnityEngine
                 if( m_paused || !isActiveAndEnabled )
                     return false;
                 double now = AudioSettings.dspTime;
-                if( now < m_oneShotEnd )
-                    return true;
                 return m_playing && now >= m_startDsp && ( m_Loop || now < m_startDsp + m_passLength );
             }
         }
@@ -105,26 +99,15 @@ namespace UnityEngine
         #region Playing
 
         public void Play() { StartAt( AudioSettings.dspTime ); }
-        public void PlayDelayed( float delay ) { StartAt( AudioSettings.dspTime + Math.Max( 0f, delay ) ); }
 
         /// <summary>Starts at the given DSP time; a time already past starts now.</summary>
         public void PlayScheduled( double time ) { StartAt( Math.Max( time, AudioSettings.dspTime ) ); }
-
-        public void PlayOneShot( AudioClip clip ) { PlayOneShot( clip, 1f ); }
-        public void PlayOneShot( AudioClip clip, float volumeScale )
-        {
-            if( clip == null || !CanPlay() )
-                return;
-            double end = AudioSettings.dspTime + clip.length / SpeedOrInfinity();
-            m_oneShotEnd = Math.Max( m_oneShotEnd, end );
-        }
 
         public void Stop()
         {
             m_playing = false;
             m_paused = false;
             m_pendingTime = 0f;
-            m_oneShotEnd = double.NegativeInfinity;
         }
 
         public void Pause()
@@ -141,7 +124,6 @@ namespace UnityEngine
                 return;
             double held = AudioSettings.dspTime - m_pauseDsp;
             m_startDsp += held;
-            m_oneShotEnd += held;
             m_paused = false;
         }
 

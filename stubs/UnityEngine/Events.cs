@@ -10,7 +10,7 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public enum PersistentListenerMode { Void = 1, Object, Int, Float, String, Bool }
+    public enum PersistentListenerMode { Void = 1, Int = 3 }
 
     /// <summary>One inspector-wired call: a method found by name on the target, with an optional fixed argument.</summary>
     [Serializable]
@@ -19,15 +19,7 @@ namespace UnityEngine.Events
         [SerializeField] private Object m_target;
         [SerializeField] private string m_methodName;
         [SerializeField] private PersistentListenerMode m_mode = PersistentListenerMode.Void;
-        [SerializeField] private Object m_objectArgument;
         [SerializeField] private int m_intArgument;
-        [SerializeField] private float m_floatArgument;
-        [SerializeField] private string m_stringArgument;
-        [SerializeField] private bool m_boolArgument;
-
-        public Object target { get { return m_target; } }
-        public string methodName { get { return m_methodName; } }
-        public PersistentListenerMode mode { get { return m_mode; } }
 
         internal PersistentCall() {}
 
@@ -36,14 +28,8 @@ namespace UnityEngine.Events
             m_target = target;
             m_methodName = methodName;
             m_mode = mode;
-            switch( mode )
-            {
-                case PersistentListenerMode.Object: m_objectArgument = (Object)argument; break;
-                case PersistentListenerMode.Int: m_intArgument = (int)argument; break;
-                case PersistentListenerMode.Float: m_floatArgument = (float)argument; break;
-                case PersistentListenerMode.String: m_stringArgument = (string)argument; break;
-                case PersistentListenerMode.Bool: m_boolArgument = (bool)argument; break;
-            }
+            if( mode == PersistentListenerMode.Int )
+                m_intArgument = (int)argument;
         }
 
         /// <summary>Calls the method on the target; a destroyed target or a missing method is skipped.</summary>
@@ -51,16 +37,7 @@ namespace UnityEngine.Events
         {
             if( m_target == null || string.IsNullOrEmpty( m_methodName ) )
                 return;
-            object[] args;
-            switch( m_mode )
-            {
-                case PersistentListenerMode.Void: args = new object[0]; break;
-                case PersistentListenerMode.Object: args = new object[] { (object)m_objectArgument }; break;
-                case PersistentListenerMode.Int: args = new object[] { m_intArgument }; break;
-                case PersistentListenerMode.Float: args = new object[] { m_floatArgument }; break;
-                case PersistentListenerMode.String: args = new object[] { m_stringArgument }; break;
-                default: args = new object[] { m_boolArgument }; break;
-            }
+            object[] args = m_mode == PersistentListenerMode.Int ? new object[] { m_intArgument } : new object[0];
             MethodInfo method = FindMethod( m_target.GetType(), m_methodName, args );
             if( method == null )
             {
@@ -108,28 +85,16 @@ namespace UnityEngine.Events
         [SerializeField] private List<PersistentCall> m_persistentCalls = new List<PersistentCall>();
         [NonSerialized] private List<Delegate> m_runtimeCalls = new List<Delegate>();
 
-        public int GetPersistentEventCount() { return Persistent.Count; }
-        public Object GetPersistentTarget( int index ) { return Persistent[index].target; }
-        public string GetPersistentMethodName( int index ) { return Persistent[index].methodName; }
-
-        /// <summary>Removes the listeners added from code; the persistent ones stay, as in the engine.</summary>
-        public void RemoveAllListeners() { Runtime.Clear(); }
-
         #region Host side (not Unity API): wiring what the inspector would wire
 
         public void AddPersistentListener( Object target, string methodName ) { Persistent.Add( new PersistentCall( target, methodName, PersistentListenerMode.Void, null ) ); }
-        public void AddPersistentListener( Object target, string methodName, Object argument ) { Persistent.Add( new PersistentCall( target, methodName, PersistentListenerMode.Object, argument ) ); }
         public void AddPersistentListener( Object target, string methodName, int argument ) { Persistent.Add( new PersistentCall( target, methodName, PersistentListenerMode.Int, argument ) ); }
-        public void AddPersistentListener( Object target, string methodName, float argument ) { Persistent.Add( new PersistentCall( target, methodName, PersistentListenerMode.Float, argument ) ); }
-        public void AddPersistentListener( Object target, string methodName, string argument ) { Persistent.Add( new PersistentCall( target, methodName, PersistentListenerMode.String, argument ) ); }
-        public void AddPersistentListener( Object target, string methodName, bool argument ) { Persistent.Add( new PersistentCall( target, methodName, PersistentListenerMode.Bool, argument ) ); }
         #endregion
 
         private List<PersistentCall> Persistent { get { return m_persistentCalls ?? ( m_persistentCalls = new List<PersistentCall>() ); } }
         private List<Delegate> Runtime { get { return m_runtimeCalls ?? ( m_runtimeCalls = new List<Delegate>() ); } }
 
         protected void AddCall( Delegate call ) { if( call != null ) Runtime.Add( call ); }
-        protected void RemoveCall( Delegate call ) { Runtime.Remove( call ); }
 
         /// <summary>Persistent calls first, then runtime ones, over a snapshot so listeners may change the lists.</summary>
         protected void InvokeAll( Action<Delegate> callRuntime )
@@ -145,7 +110,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener( UnityAction call ) { AddCall( call ); }
-        public void RemoveListener( UnityAction call ) { RemoveCall( call ); }
         public void Invoke() { InvokeAll( call => ( (UnityAction)call )() ); }
     }
 }

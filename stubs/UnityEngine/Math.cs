@@ -13,8 +13,6 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public static readonly float Epsilon = float.Epsilon;
 
         public static float Sin( float f ) => (float)Math.Sin( f );
@@ -22,112 +20,18 @@ namespace UnityEngine
         public static float Tan( float f ) => (float)Math.Tan( f );
         public static float Asin( float f ) => (float)Math.Asin( f );
         public static float Acos( float f ) => (float)Math.Acos( f );
-        public static float Atan( float f ) => (float)Math.Atan( f );
         public static float Atan2( float y, float x ) => (float)Math.Atan2( y, x );
         public static float Sqrt( float f ) => (float)Math.Sqrt( f );
         public static float Pow( float f, float p ) => (float)Math.Pow( f, p );
-        public static float Exp( float power ) => (float)Math.Exp( power );
-        public static float Log( float f ) => (float)Math.Log( f );
-        public static float Log( float f, float p ) => (float)Math.Log( f, p );
-        public static float Log10( float f ) => (float)Math.Log10( f );
         public static float Abs( float f ) => Math.Abs( f );
-        public static int Abs( int value ) => Math.Abs( value );
         public static float Min( float a, float b ) => a < b ? a : b;
-        public static int Min( int a, int b ) => a < b ? a : b;
         public static float Max( float a, float b ) => a > b ? a : b;
         public static int Max( int a, int b ) => a > b ? a : b;
         public static float Floor( float f ) => (float)Math.Floor( f );
-        public static float Ceil( float f ) => (float)Math.Ceiling( f );
-        public static float Round( float f ) => (float)Math.Round( f, MidpointRounding.ToEven );
-        public static int FloorToInt( float f ) => (int)Math.Floor( f );
-        public static int CeilToInt( float f ) => (int)Math.Ceiling( f );
         public static int RoundToInt( float f ) => (int)Math.Round( f, MidpointRounding.ToEven );
-        public static float Sign( float f ) => f >= 0f ? 1f : -1f;
         public static float Clamp01( float value ) => value < 0f ? 0f : (value > 1f ? 1f : value);
         public static float Clamp( float value, float min, float max ) => value < min ? min : (value > max ? max : value);
         public static int Clamp( int value, int min, int max ) => value < min ? min : (value > max ? max : value);
-        public static float Lerp( float a, float b, float t ) => a + (b - a) * Clamp01( t );
-        public static float LerpUnclamped( float a, float b, float t ) => a + (b - a) * t;
-        public static float InverseLerp( float a, float b, float value ) => a != b ? Clamp01( (value - a) / (b - a) ) : 0f;
-        public static float Repeat( float t, float length ) => Clamp( t - Floor( t / length ) * length, 0f, length );
-        public static bool IsPowerOfTwo( int value ) => value > 0 && (value & (value - 1)) == 0;
-
-        public static float Min( params float[] values )
-        {
-            if( values.Length == 0 ) { return 0f; }
-            float result = values[0];
-            for( int i = 1; i < values.Length; i++ ) { if( values[i] < result ) { result = values[i]; } }
-            return result;
-        }
-
-        public static int Min( params int[] values )
-        {
-            if( values.Length == 0 ) { return 0; }
-            int result = values[0];
-            for( int i = 1; i < values.Length; i++ ) { if( values[i] < result ) { result = values[i]; } }
-            return result;
-        }
-
-        public static float Max( params float[] values )
-        {
-            if( values.Length == 0 ) { return 0f; }
-            float result = values[0];
-            for( int i = 1; i < values.Length; i++ ) { if( values[i] > result ) { result = values[i]; } }
-            return result;
-        }
-
-        public static int Max( params int[] values )
-        {
-            if( values.Length == 0 ) { return 0; }
-            int result = values[0];
-            for( int i = 1; i < values.Length; i++ ) { if( values[i] > result ) { result = values[i]; } }
-            return result;
-        }
-
-        public static float LerpAngle( float a, float b, float t )
-        {
-            float delta = Repeat( b - a, 360f );
-            if( delta > 180f ) { delta -= 360f; }
-            return a + delta * Clamp01( t );
-        }
-
-        public static float MoveTowards( float current, float target, float maxDelta )
-        {
-            if( Abs( target - current ) <= maxDelta ) { return target; }
-            return current + Sign( target - current ) * maxDelta;
-        }
-
-        public static float MoveTowardsAngle( float current, float target, float maxDelta )
-        {
-            float delta = DeltaAngle( current, target );
-            if( -maxDelta < delta && delta < maxDelta ) { return target; }
-            return MoveTowards( current, current + delta, maxDelta );
-        }
-
-        public static float DeltaAngle( float current, float target )
-        {
-            float delta = Repeat( target - current, 360f );
-            if( delta > 180f ) { delta -= 360f; }
-            return delta;
-        }
-
-        public static float SmoothStep( float from, float to, float t )
-        {
-            t = Clamp01( t );
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-
-        public static float PingPong( float t, float length )
-        {
-            t = Repeat( t, length * 2f );
-            return length - Abs( t - length );
-        }
-
-        public static bool Approximately( float a, float b )
-        {
-            return Abs( b - a ) < Max( 1E-06f * Max( Abs( a ), Abs( b ) ), Epsilon * 8f );
-        }
     }
 
     #endregion
@@ -136,71 +40,21 @@ namespace UnityEngine
 
     public struct Vector2 : IEquatable<Vector2>
     {
-        public const float kEpsilon = 1E-05f;
         public float x;
         public float y;
 
         public Vector2( float x, float y ) { this.x = x; this.y = y; }
 
-        public float this[int index]
-        {
-            get { return index == 0 ? x : index == 1 ? y : throw new IndexOutOfRangeException( "Invalid Vector2 index!" ); }
-            set { if( index == 0 ) { x = value; } else if( index == 1 ) { y = value; } else { throw new IndexOutOfRangeException( "Invalid Vector2 index!" ); } }
-        }
-
         public static Vector2 zero => new Vector2( 0f, 0f );
-        public static Vector2 one => new Vector2( 1f, 1f );
         public static Vector2 up => new Vector2( 0f, 1f );
-        public static Vector2 down => new Vector2( 0f, -1f );
-        public static Vector2 left => new Vector2( -1f, 0f );
         public static Vector2 right => new Vector2( 1f, 0f );
 
-        public float sqrMagnitude => x * x + y * y;
-        public float magnitude => Mathf.Sqrt( x * x + y * y );
-        public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
-
-        public void Set( float newX, float newY ) { x = newX; y = newY; }
-
-        public void Normalize()
-        {
-            float mag = magnitude;
-            this = mag > kEpsilon ? this / mag : zero;
-        }
-
-        public static float Dot( Vector2 a, Vector2 b ) => a.x * b.x + a.y * b.y;
-        public static float Distance( Vector2 a, Vector2 b ) => (a - b).magnitude;
-        public static Vector2 Lerp( Vector2 a, Vector2 b, float t ) { t = Mathf.Clamp01( t ); return new Vector2( a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t ); }
-        public static Vector2 LerpUnclamped( Vector2 a, Vector2 b, float t ) => new Vector2( a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t );
         public static Vector2 Scale( Vector2 a, Vector2 b ) => new Vector2( a.x * b.x, a.y * b.y );
-        public static Vector2 Min( Vector2 a, Vector2 b ) => new Vector2( Mathf.Min( a.x, b.x ), Mathf.Min( a.y, b.y ) );
-        public static Vector2 Max( Vector2 a, Vector2 b ) => new Vector2( Mathf.Max( a.x, b.x ), Mathf.Max( a.y, b.y ) );
-        public static Vector2 ClampMagnitude( Vector2 vector, float maxLength ) => vector.sqrMagnitude > maxLength * maxLength ? vector.normalized * maxLength : vector;
-
-        public static Vector2 MoveTowards( Vector2 current, Vector2 target, float maxDistanceDelta )
-        {
-            Vector2 delta = target - current;
-            float dist = delta.magnitude;
-            if( dist <= maxDistanceDelta || dist == 0f ) { return target; }
-            return current + delta / dist * maxDistanceDelta;
-        }
-
-        public static float Angle( Vector2 from, Vector2 to )
-        {
-            float denominator = Mathf.Sqrt( from.sqrMagnitude * to.sqrMagnitude );
-            if( denominator < 1E-15f ) { return 0f; }
-            return Mathf.Acos( Mathf.Clamp( Dot( from, to ) / denominator, -1f, 1f ) ) * Mathf.Rad2Deg;
-        }
 
         public static Vector2 operator +( Vector2 a, Vector2 b ) => new Vector2( a.x + b.x, a.y + b.y );
         public static Vector2 operator -( Vector2 a, Vector2 b ) => new Vector2( a.x - b.x, a.y - b.y );
-        public static Vector2 operator *( Vector2 a, Vector2 b ) => new Vector2( a.x * b.x, a.y * b.y );
-        public static Vector2 operator /( Vector2 a, Vector2 b ) => new Vector2( a.x / b.x, a.y / b.y );
         public static Vector2 operator -( Vector2 a ) => new Vector2( -a.x, -a.y );
-        public static Vector2 operator *( Vector2 a, float d ) => new Vector2( a.x * d, a.y * d );
-        public static Vector2 operator *( float d, Vector2 a ) => new Vector2( a.x * d, a.y * d );
         public static Vector2 operator /( Vector2 a, float d ) => new Vector2( a.x / d, a.y / d );
-        public static bool operator ==( Vector2 lhs, Vector2 rhs ) => (lhs - rhs).sqrMagnitude < kEpsilon * kEpsilon;
-        public static bool operator !=( Vector2 lhs, Vector2 rhs ) => !(lhs == rhs);
         public static implicit operator Vector2( Vector3 v ) => new Vector2( v.x, v.y );
         public static implicit operator Vector3( Vector2 v ) => new Vector3( v.x, v.y, 0f );
 
@@ -208,7 +62,6 @@ namespace UnityEngine
         public override bool Equals( object other ) => other is Vector2 v && Equals( v );
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
         public override string ToString() => MathFormat.Join( "F2", x, y );
-        public string ToString( string format ) => MathFormat.Join( format, x, y );
     }
 
     public struct Vector3 : IEquatable<Vector3>
@@ -219,50 +72,18 @@ namespace UnityEngine
         public float z;
 
         public Vector3( float x, float y, float z ) { this.x = x; this.y = y; this.z = z; }
-        public Vector3( float x, float y ) { this.x = x; this.y = y; z = 0f; }
-
-        public float this[int index]
-        {
-            get
-            {
-                switch( index )
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    default: throw new IndexOutOfRangeException( "Invalid Vector3 index!" );
-                }
-            }
-            set
-            {
-                switch( index )
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    default: throw new IndexOutOfRangeException( "Invalid Vector3 index!" );
-                }
-            }
-        }
 
         public static Vector3 zero => new Vector3( 0f, 0f, 0f );
         public static Vector3 one => new Vector3( 1f, 1f, 1f );
         public static Vector3 up => new Vector3( 0f, 1f, 0f );
-        public static Vector3 down => new Vector3( 0f, -1f, 0f );
-        public static Vector3 left => new Vector3( -1f, 0f, 0f );
         public static Vector3 right => new Vector3( 1f, 0f, 0f );
         public static Vector3 forward => new Vector3( 0f, 0f, 1f );
-        public static Vector3 back => new Vector3( 0f, 0f, -1f );
-        public static Vector3 positiveInfinity => new Vector3( float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity );
-        public static Vector3 negativeInfinity => new Vector3( float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity );
 
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => Mathf.Sqrt( x * x + y * y + z * z );
         public Vector3 normalized => Normalize( this );
 
-        public void Set( float newX, float newY, float newZ ) { x = newX; y = newY; z = newZ; }
         public void Normalize() { this = Normalize( this ); }
-        public void Scale( Vector3 scale ) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
         public static Vector3 Normalize( Vector3 value )
         {
@@ -270,53 +91,15 @@ namespace UnityEngine
             return mag > kEpsilon ? value / mag : zero;
         }
 
-        public static float Magnitude( Vector3 v ) => v.magnitude;
-        public static float SqrMagnitude( Vector3 v ) => v.sqrMagnitude;
         public static float Dot( Vector3 a, Vector3 b ) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross( Vector3 a, Vector3 b ) => new Vector3( a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x );
         public static float Distance( Vector3 a, Vector3 b ) => (a - b).magnitude;
-        public static Vector3 Lerp( Vector3 a, Vector3 b, float t ) => LerpUnclamped( a, b, Mathf.Clamp01( t ) );
-        public static Vector3 LerpUnclamped( Vector3 a, Vector3 b, float t ) => new Vector3( a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t );
-        public static Vector3 Scale( Vector3 a, Vector3 b ) => new Vector3( a.x * b.x, a.y * b.y, a.z * b.z );
         public static Vector3 Min( Vector3 a, Vector3 b ) => new Vector3( Mathf.Min( a.x, b.x ), Mathf.Min( a.y, b.y ), Mathf.Min( a.z, b.z ) );
         public static Vector3 Max( Vector3 a, Vector3 b ) => new Vector3( Mathf.Max( a.x, b.x ), Mathf.Max( a.y, b.y ), Mathf.Max( a.z, b.z ) );
-        public static Vector3 ClampMagnitude( Vector3 vector, float maxLength ) => vector.sqrMagnitude > maxLength * maxLength ? vector.normalized * maxLength : vector;
-        public static Vector3 Reflect( Vector3 inDirection, Vector3 inNormal ) => -2f * Dot( inNormal, inDirection ) * inNormal + inDirection;
-        public static Vector3 ProjectOnPlane( Vector3 vector, Vector3 planeNormal ) => vector - Project( vector, planeNormal );
-
-        public static Vector3 Project( Vector3 vector, Vector3 onNormal )
-        {
-            float sqrMag = Dot( onNormal, onNormal );
-            if( sqrMag < Mathf.Epsilon ) { return zero; }
-            return onNormal * (Dot( vector, onNormal ) / sqrMag);
-        }
-
-        public static Vector3 MoveTowards( Vector3 current, Vector3 target, float maxDistanceDelta )
-        {
-            Vector3 delta = target - current;
-            float dist = delta.magnitude;
-            if( dist <= maxDistanceDelta || dist == 0f ) { return target; }
-            return current + delta / dist * maxDistanceDelta;
-        }
-
-        public static float Angle( Vector3 from, Vector3 to )
-        {
-            float denominator = Mathf.Sqrt( from.sqrMagnitude * to.sqrMagnitude );
-            if( denominator < 1E-15f ) { return 0f; }
-            return Mathf.Acos( Mathf.Clamp( Dot( from, to ) / denominator, -1f, 1f ) ) * Mathf.Rad2Deg;
-        }
-
-        public static float SignedAngle( Vector3 from, Vector3 to, Vector3 axis )
-        {
-            float angle = Angle( from, to );
-            return Dot( axis, Cross( from, to ) ) < 0f ? -angle : angle;
-        }
 
         public static Vector3 operator +( Vector3 a, Vector3 b ) => new Vector3( a.x + b.x, a.y + b.y, a.z + b.z );
         public static Vector3 operator -( Vector3 a, Vector3 b ) => new Vector3( a.x - b.x, a.y - b.y, a.z - b.z );
-        public static Vector3 operator -( Vector3 a ) => new Vector3( -a.x, -a.y, -a.z );
         public static Vector3 operator *( Vector3 a, float d ) => new Vector3( a.x * d, a.y * d, a.z * d );
-        public static Vector3 operator *( float d, Vector3 a ) => new Vector3( a.x * d, a.y * d, a.z * d );
         public static Vector3 operator /( Vector3 a, float d ) => new Vector3( a.x / d, a.y / d, a.z / d );
         public static bool operator ==( Vector3 lhs, Vector3 rhs ) => (lhs - rhs).sqrMagnitude < kEpsilon * kEpsilon;
         public static bool operator !=( Vector3 lhs, Vector3 rhs ) => !(lhs == rhs);
@@ -325,81 +108,26 @@ namespace UnityEngine
         public override bool Equals( object other ) => other is Vector3 v && Equals( v );
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
         public override string ToString() => MathFormat.Join( "F2", x, y, z );
-        public string ToString( string format ) => MathFormat.Join( format, x, y, z );
     }
 
-    public struct Vector4 : IEquatable<Vector4>
+    public struct Vector4
     {
-        public const float kEpsilon = 1E-05f;
         public float x;
         public float y;
         public float z;
         public float w;
 
         public Vector4( float x, float y, float z, float w ) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public Vector4( float x, float y, float z ) { this.x = x; this.y = y; this.z = z; w = 0f; }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch( index )
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException( "Invalid Vector4 index!" );
-                }
-            }
-            set
-            {
-                switch( index )
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException( "Invalid Vector4 index!" );
-                }
-            }
-        }
-
-        public static Vector4 zero => new Vector4( 0f, 0f, 0f, 0f );
-        public static Vector4 one => new Vector4( 1f, 1f, 1f, 1f );
-        public float sqrMagnitude => x * x + y * y + z * z + w * w;
-        public float magnitude => Mathf.Sqrt( sqrMagnitude );
-        public Vector4 normalized { get { float mag = magnitude; return mag > kEpsilon ? this / mag : zero; } }
-
-        public static float Dot( Vector4 a, Vector4 b ) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        public static Vector4 Lerp( Vector4 a, Vector4 b, float t ) { t = Mathf.Clamp01( t ); return a + (b - a) * t; }
-
-        public static Vector4 operator +( Vector4 a, Vector4 b ) => new Vector4( a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w );
-        public static Vector4 operator -( Vector4 a, Vector4 b ) => new Vector4( a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w );
-        public static Vector4 operator -( Vector4 a ) => new Vector4( -a.x, -a.y, -a.z, -a.w );
-        public static Vector4 operator *( Vector4 a, float d ) => new Vector4( a.x * d, a.y * d, a.z * d, a.w * d );
-        public static Vector4 operator *( float d, Vector4 a ) => new Vector4( a.x * d, a.y * d, a.z * d, a.w * d );
-        public static Vector4 operator /( Vector4 a, float d ) => new Vector4( a.x / d, a.y / d, a.z / d, a.w / d );
-        public static bool operator ==( Vector4 lhs, Vector4 rhs ) => (lhs - rhs).sqrMagnitude < kEpsilon * kEpsilon;
-        public static bool operator !=( Vector4 lhs, Vector4 rhs ) => !(lhs == rhs);
-        public static implicit operator Vector4( Vector3 v ) => new Vector4( v.x, v.y, v.z, 0f );
-        public static implicit operator Vector3( Vector4 v ) => new Vector3( v.x, v.y, v.z );
-        public static implicit operator Vector4( Vector2 v ) => new Vector4( v.x, v.y, 0f, 0f );
-        public static implicit operator Vector2( Vector4 v ) => new Vector2( v.x, v.y );
-
-        public bool Equals( Vector4 other ) => x == other.x && y == other.y && z == other.z && w == other.w;
-        public override bool Equals( object other ) => other is Vector4 v && Equals( v );
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        public override string ToString() => MathFormat.Join( "F2", x, y, z, w );
     }
 
     #endregion
 
     #region Quaternion
 
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
-        public const float kEpsilon = 1E-06f;
         public float x;
         public float y;
         public float z;
@@ -409,43 +137,12 @@ namespace UnityEngine
 
         public static Quaternion identity => new Quaternion( 0f, 0f, 0f, 1f );
 
-        public float this[int index]
-        {
-            get
-            {
-                switch( index )
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException( "Invalid Quaternion index!" );
-                }
-            }
-            set
-            {
-                switch( index )
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException( "Invalid Quaternion index!" );
-                }
-            }
-        }
-
-        public void Set( float newX, float newY, float newZ, float newW ) { x = newX; y = newY; z = newZ; w = newW; }
-
         /// <summary>Euler angles in degrees (0..360), the rotation being Z, then X, then Y.</summary>
         public Vector3 eulerAngles
         {
             get { return ToEuler( this ); }
             set { this = Euler( value ); }
         }
-
-        public Quaternion normalized => Normalize( this );
-        public void Normalize() { this = Normalize( this ); }
 
         public static Quaternion Normalize( Quaternion q )
         {
@@ -463,12 +160,6 @@ namespace UnityEngine
             return new Quaternion( -q.x / sqr, -q.y / sqr, -q.z / sqr, q.w / sqr );
         }
 
-        public static float Angle( Quaternion a, Quaternion b )
-        {
-            float dot = Mathf.Min( Mathf.Abs( Dot( a, b ) ), 1f );
-            return dot > 1f - kEpsilon ? 0f : Mathf.Acos( dot ) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion AngleAxis( float angle, Vector3 axis )
         {
             Vector3 n = axis.normalized;
@@ -476,15 +167,6 @@ namespace UnityEngine
             float half = angle * Mathf.Deg2Rad * 0.5f;
             float s = Mathf.Sin( half );
             return new Quaternion( n.x * s, n.y * s, n.z * s, Mathf.Cos( half ) );
-        }
-
-        public void ToAngleAxis( out float angle, out Vector3 axis )
-        {
-            Quaternion q = Normalize( this );
-            if( q.w < 0f ) { q = new Quaternion( -q.x, -q.y, -q.z, -q.w ); }
-            angle = 2f * Mathf.Acos( Mathf.Clamp( q.w, -1f, 1f ) ) * Mathf.Rad2Deg;
-            float s = Mathf.Sqrt( 1f - q.w * q.w );
-            axis = s > 1E-05f ? new Vector3( q.x / s, q.y / s, q.z / s ) : Vector3.right;
         }
 
         /// <summary>Rotates z degrees around z, then x degrees around x, then y degrees around y.</summary>
@@ -587,8 +269,6 @@ namespace UnityEngine
             return Normalize( new Quaternion( c.x, c.y, c.z, 1f + dot ) );
         }
 
-        public static Quaternion Lerp( Quaternion a, Quaternion b, float t ) => LerpUnclamped( a, b, Mathf.Clamp01( t ) );
-
         public static Quaternion LerpUnclamped( Quaternion a, Quaternion b, float t )
         {
             if( Dot( a, b ) < 0f ) { b = new Quaternion( -b.x, -b.y, -b.z, -b.w ); }
@@ -609,13 +289,6 @@ namespace UnityEngine
             float wa = Mathf.Sin( (1f - t) * theta ) / sinTheta;
             float wb = Mathf.Sin( t * theta ) / sinTheta;
             return Normalize( new Quaternion( a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb ) );
-        }
-
-        public static Quaternion RotateTowards( Quaternion from, Quaternion to, float maxDegreesDelta )
-        {
-            float angle = Angle( from, to );
-            if( angle == 0f ) { return to; }
-            return SlerpUnclamped( from, to, Mathf.Min( 1f, maxDegreesDelta / angle ) );
         }
 
         public static Quaternion operator *( Quaternion lhs, Quaternion rhs )
@@ -639,13 +312,7 @@ namespace UnityEngine
                 (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z );
         }
 
-        public static bool operator ==( Quaternion lhs, Quaternion rhs ) => Dot( lhs, rhs ) > 1f - kEpsilon;
-        public static bool operator !=( Quaternion lhs, Quaternion rhs ) => !(lhs == rhs);
-
-        public bool Equals( Quaternion other ) => x == other.x && y == other.y && z == other.z && w == other.w;
-        public override bool Equals( object other ) => other is Quaternion q && Equals( q );
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        public override string ToString() => MathFormat.Join( "F5", x, y, z, w );
     }
 
     #endregion
@@ -653,22 +320,13 @@ namespace UnityEngine
     #region Matrix4x4
 
     /// <summary>Column-major 4x4 matrix: m<row><col>; the flat index is row + col * 4.</summary>
-    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    public struct Matrix4x4
     {
         public float m00, m10, m20, m30;
         public float m01, m11, m21, m31;
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public Matrix4x4( Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3 )
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
-
-        public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         public float this[int row, int column]
@@ -727,16 +385,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector4 GetColumn( int index ) => new Vector4( this[0, index], this[1, index], this[2, index], this[3, index] );
-        public Vector4 GetRow( int index ) => new Vector4( this[index, 0], this[index, 1], this[index, 2], this[index, 3] );
-        public void SetColumn( int index, Vector4 column ) { this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w; }
-        public void SetRow( int index, Vector4 row ) { this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w; }
-        public Vector3 GetPosition() => new Vector3( m03, m13, m23 );
-
-        public bool isIdentity => this == identity;
-
-        public Vector3 lossyScale => new Vector3( new Vector3( m00, m10, m20 ).magnitude, new Vector3( m01, m11, m21 ).magnitude, new Vector3( m02, m12, m22 ).magnitude );
-
         public Matrix4x4 transpose
         {
             get
@@ -750,14 +398,8 @@ namespace UnityEngine
             }
         }
 
-        public float determinant => Inverse( this, out _ );
-
         /// <summary>The inverse (all zeros when the matrix is singular, as the engine gives).</summary>
         public Matrix4x4 inverse { get { Inverse( this, out Matrix4x4 result ); return result; } }
-
-        public static Matrix4x4 Inverse( Matrix4x4 m ) => m.inverse;
-        public static Matrix4x4 Transpose( Matrix4x4 m ) => m.transpose;
-        public static float Determinant( Matrix4x4 m ) => m.determinant;
 
         private static float Inverse( Matrix4x4 m, out Matrix4x4 result )
         {
@@ -789,20 +431,6 @@ namespace UnityEngine
             return det;
         }
 
-        public static Matrix4x4 Translate( Vector3 vector )
-        {
-            Matrix4x4 m = identity;
-            m.m03 = vector.x; m.m13 = vector.y; m.m23 = vector.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale( Vector3 vector )
-        {
-            Matrix4x4 m = identity;
-            m.m00 = vector.x; m.m11 = vector.y; m.m22 = vector.z;
-            return m;
-        }
-
         public static Matrix4x4 Rotate( Quaternion q )
         {
             float x2 = q.x * 2f, y2 = q.y * 2f, z2 = q.z * 2f;
@@ -824,34 +452,6 @@ namespace UnityEngine
             m.m01 *= s.y; m.m11 *= s.y; m.m21 *= s.y;
             m.m02 *= s.z; m.m12 *= s.z; m.m22 *= s.z;
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
-            return m;
-        }
-
-        public void SetTRS( Vector3 pos, Quaternion q, Vector3 s ) { this = TRS( pos, q, s ); }
-
-        /// <summary>OpenGL-style projection (view space looks down -z), as the engine builds it.</summary>
-        public static Matrix4x4 Perspective( float fov, float aspect, float zNear, float zFar )
-        {
-            float cot = 1f / Mathf.Tan( fov * Mathf.Deg2Rad * 0.5f );
-            float depth = zNear - zFar;
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = cot / aspect;
-            m.m11 = cot;
-            m.m22 = (zFar + zNear) / depth;
-            m.m23 = 2f * zFar * zNear / depth;
-            m.m32 = -1f;
-            return m;
-        }
-
-        public static Matrix4x4 Ortho( float left, float right, float bottom, float top, float zNear, float zFar )
-        {
-            Matrix4x4 m = identity;
-            m.m00 = 2f / (right - left);
-            m.m11 = 2f / (top - bottom);
-            m.m22 = -2f / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left);
-            m.m13 = -(top + bottom) / (top - bottom);
-            m.m23 = -(zFar + zNear) / (zFar - zNear);
             return m;
         }
 
@@ -891,33 +491,6 @@ namespace UnityEngine
             }
             return result;
         }
-
-        public static Vector4 operator *( Matrix4x4 lhs, Vector4 v )
-        {
-            return new Vector4(
-                lhs.m00 * v.x + lhs.m01 * v.y + lhs.m02 * v.z + lhs.m03 * v.w,
-                lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w,
-                lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w,
-                lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w );
-        }
-
-        public static bool operator ==( Matrix4x4 lhs, Matrix4x4 rhs ) => lhs.Equals( rhs );
-        public static bool operator !=( Matrix4x4 lhs, Matrix4x4 rhs ) => !lhs.Equals( rhs );
-
-        public bool Equals( Matrix4x4 other )
-        {
-            for( int i = 0; i < 16; i++ ) { if( this[i] != other[i] ) { return false; } }
-            return true;
-        }
-
-        public override bool Equals( object other ) => other is Matrix4x4 m && Equals( m );
-        public override int GetHashCode() => GetColumn( 0 ).GetHashCode() ^ (GetColumn( 1 ).GetHashCode() << 2) ^ (GetColumn( 2 ).GetHashCode() >> 2) ^ (GetColumn( 3 ).GetHashCode() >> 1);
-
-        public override string ToString()
-        {
-            return MathFormat.Row( "F5", m00, m01, m02, m03 ) + "\n" + MathFormat.Row( "F5", m10, m11, m12, m13 ) + "\n"
-                + MathFormat.Row( "F5", m20, m21, m22, m23 ) + "\n" + MathFormat.Row( "F5", m30, m31, m32, m33 ) + "\n";
-        }
     }
 
     #endregion
@@ -932,7 +505,6 @@ namespace UnityEngine
         public Bounds( Vector3 center, Vector3 size ) { m_Center = center; m_Extents = size * 0.5f; }
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
         public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
         public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax( value, max ); } }
         public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax( min, value ); } }
@@ -944,15 +516,6 @@ namespace UnityEngine
         }
 
         public void Encapsulate( Vector3 point ) { SetMinMax( Vector3.Min( min, point ), Vector3.Max( max, point ) ); }
-        public void Encapsulate( Bounds bounds ) { Encapsulate( bounds.min ); Encapsulate( bounds.max ); }
-        public void Expand( float amount ) { m_Extents += new Vector3( amount, amount, amount ) * 0.5f; }
-        public void Expand( Vector3 amount ) { m_Extents += amount * 0.5f; }
-
-        public bool Contains( Vector3 point )
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
 
         public bool Intersects( Bounds bounds )
         {
@@ -960,18 +523,12 @@ namespace UnityEngine
             return lo.x <= otherHi.x && hi.x >= otherLo.x && lo.y <= otherHi.y && hi.y >= otherLo.y && lo.z <= otherHi.z && hi.z >= otherLo.z;
         }
 
-        public Vector3 ClosestPoint( Vector3 point ) => Vector3.Min( Vector3.Max( point, min ), max );
-        public float SqrDistance( Vector3 point ) => (ClosestPoint( point ) - point).sqrMagnitude;
-
-        public static bool operator ==( Bounds lhs, Bounds rhs ) => lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents;
-        public static bool operator !=( Bounds lhs, Bounds rhs ) => !(lhs == rhs);
         public bool Equals( Bounds other ) => m_Center.Equals( other.m_Center ) && m_Extents.Equals( other.m_Extents );
         public override bool Equals( object other ) => other is Bounds b && Equals( b );
         public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
-        public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
     }
 
-    public struct Rect : IEquatable<Rect>
+    public struct Rect
     {
         private float m_XMin;
         private float m_YMin;
@@ -983,34 +540,12 @@ namespace UnityEngine
 
         public static Rect zero => new Rect( 0f, 0f, 0f, 0f );
 
-        public float x { get { return m_XMin; } set { m_XMin = value; } }
-        public float y { get { return m_YMin; } set { m_YMin = value; } }
-        public float width { get { return m_Width; } set { m_Width = value; } }
-        public float height { get { return m_Height; } set { m_Height = value; } }
-        public Vector2 position { get { return new Vector2( m_XMin, m_YMin ); } set { m_XMin = value.x; m_YMin = value.y; } }
         public Vector2 size { get { return new Vector2( m_Width, m_Height ); } set { m_Width = value.x; m_Height = value.y; } }
-        public Vector2 center { get { return new Vector2( m_XMin + m_Width * 0.5f, m_YMin + m_Height * 0.5f ); } set { m_XMin = value.x - m_Width * 0.5f; m_YMin = value.y - m_Height * 0.5f; } }
         public Vector2 min => new Vector2( xMin, yMin );
-        public Vector2 max => new Vector2( xMax, yMax );
         public float xMin { get { return m_XMin; } set { float oldMax = xMax; m_XMin = value; m_Width = oldMax - m_XMin; } }
         public float yMin { get { return m_YMin; } set { float oldMax = yMax; m_YMin = value; m_Height = oldMax - m_YMin; } }
         public float xMax { get { return m_Width + m_XMin; } set { m_Width = value - m_XMin; } }
         public float yMax { get { return m_Height + m_YMin; } set { m_Height = value - m_YMin; } }
-
-        public bool Contains( Vector2 point ) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        public bool Contains( Vector3 point ) => Contains( new Vector2( point.x, point.y ) );
-
-        public bool Overlaps( Rect other )
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        }
-
-        public static bool operator ==( Rect lhs, Rect rhs ) => lhs.Equals( rhs );
-        public static bool operator !=( Rect lhs, Rect rhs ) => !lhs.Equals( rhs );
-        public bool Equals( Rect other ) => x == other.x && y == other.y && width == other.width && height == other.height;
-        public override bool Equals( object other ) => other is Rect r && Equals( r );
-        public override int GetHashCode() => x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
-        public override string ToString() => string.Format( CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height );
     }
 
     public struct Ray
@@ -1023,7 +558,6 @@ namespace UnityEngine
         public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
         public Vector3 GetPoint( float distance ) => m_Origin + m_Direction * distance;
-        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
     #endregion
@@ -1038,35 +572,11 @@ namespace UnityEngine
         public float a;
 
         public Color( float r, float g, float b, float a ) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color( float r, float g, float b ) { this.r = r; this.g = g; this.b = b; a = 1f; }
 
-        public static Color red => new Color( 1f, 0f, 0f, 1f );
-        public static Color green => new Color( 0f, 1f, 0f, 1f );
-        public static Color blue => new Color( 0f, 0f, 1f, 1f );
         public static Color white => new Color( 1f, 1f, 1f, 1f );
-        public static Color black => new Color( 0f, 0f, 0f, 1f );
-        public static Color yellow => new Color( 1f, 0.92156863f, 0.015686275f, 1f );
-        public static Color cyan => new Color( 0f, 1f, 1f, 1f );
-        public static Color magenta => new Color( 1f, 0f, 1f, 1f );
         public static Color gray => new Color( 0.5f, 0.5f, 0.5f, 1f );
-        public static Color grey => new Color( 0.5f, 0.5f, 0.5f, 1f );
-        public static Color clear => new Color( 0f, 0f, 0f, 0f );
 
-        public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-
-        public static Color Lerp( Color a, Color b, float t ) => LerpUnclamped( a, b, Mathf.Clamp01( t ) );
-        public static Color LerpUnclamped( Color a, Color b, float t ) => new Color( a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t );
-
-        public static Color operator +( Color a, Color b ) => new Color( a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a );
-        public static Color operator -( Color a, Color b ) => new Color( a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a );
-        public static Color operator *( Color a, Color b ) => new Color( a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a );
-        public static Color operator *( Color a, float b ) => new Color( a.r * b, a.g * b, a.b * b, a.a * b );
-        public static Color operator *( float b, Color a ) => new Color( a.r * b, a.g * b, a.b * b, a.a * b );
-        public static Color operator /( Color a, float b ) => new Color( a.r / b, a.g / b, a.b / b, a.a / b );
-        public static bool operator ==( Color lhs, Color rhs ) => (Vector4)lhs == (Vector4)rhs;
-        public static bool operator !=( Color lhs, Color rhs ) => !(lhs == rhs);
         public static implicit operator Vector4( Color c ) => new Vector4( c.r, c.g, c.b, c.a );
-        public static implicit operator Color( Vector4 v ) => new Color( v.x, v.y, v.z, v.w );
 
         public bool Equals( Color other ) => r == other.r && g == other.g && b == other.b && a == other.a;
         public override bool Equals( object other ) => other is Color c && Equals( c );

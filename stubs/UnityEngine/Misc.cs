@@ -8,24 +8,14 @@ namespace UnityEngine
 {
     #region Debug
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error = 0, Warning = 2, Log = 3 }
 
     /// <summary>The engine's console: every message goes to Console.Out and to Application.logMessageReceived.</summary>
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log( object message ) { Write( LogType.Log, message ); }
-        public static void Log( object message, Object context ) { Write( LogType.Log, message ); }
-        public static void LogFormat( string format, params object[] args ) { Write( LogType.Log, string.Format( format, args ) ); }
         public static void LogWarning( object message ) { Write( LogType.Warning, message ); }
-        public static void LogWarning( object message, Object context ) { Write( LogType.Warning, message ); }
-        public static void LogWarningFormat( string format, params object[] args ) { Write( LogType.Warning, string.Format( format, args ) ); }
         public static void LogError( object message ) { Write( LogType.Error, message ); }
-        public static void LogError( object message, Object context ) { Write( LogType.Error, message ); }
-        public static void LogErrorFormat( string format, params object[] args ) { Write( LogType.Error, string.Format( format, args ) ); }
-        public static void LogException( Exception exception ) { Write( LogType.Exception, exception ); }
-        public static void LogException( Exception exception, Object context ) { Write( LogType.Exception, exception ); }
 
         private static void Write( LogType type, object message )
         {
@@ -43,12 +33,6 @@ namespace UnityEngine
 
     #region Application
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16
-    }
-
     public static class Application
     {
         public delegate void LogCallback( string condition, string stackTrace, LogType type );
@@ -58,12 +42,6 @@ namespace UnityEngine
 
         /// <summary>Host side (not Unity API): the last URL given to OpenURL; no browser is opened.</summary>
         public static string LastOpenedURL { get; set; }
-
-        /// <summary>Host side (not Unity API): set once Quit was called; the process keeps running.</summary>
-        public static bool QuitRequested { get; set; }
-
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
 
         /// <summary>The entry assembly's version (without a source-revision suffix), else "1.0".</summary>
         public static string version
@@ -94,26 +72,7 @@ namespace UnityEngine
             }
         }
 
-        public static RuntimePlatform platform
-        {
-            get
-            {
-                if( OperatingSystem.IsWindows() )
-                    return RuntimePlatform.WindowsPlayer;
-                if( OperatingSystem.IsMacOS() )
-                    return RuntimePlatform.OSXPlayer;
-                return RuntimePlatform.LinuxPlayer;
-            }
-        }
-
         public static void OpenURL( string url ) { LastOpenedURL = url; }
-
-        /// <summary>Sends OnApplicationQuit to every script, as the player does before it exits.</summary>
-        public static void Quit()
-        {
-            QuitRequested = true;
-            Host.Quit();
-        }
 
         internal static void RaiseLogMessage( string text, LogType type )
         {
@@ -183,7 +142,6 @@ namespace UnityEngine
     [AttributeUsage( AttributeTargets.Field, Inherited = true, AllowMultiple = false )]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     public sealed class SerializeField : Attribute {}
@@ -193,23 +151,19 @@ namespace UnityEngine
     [AttributeUsage( AttributeTargets.Field, Inherited = true, AllowMultiple = true )]
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-        public HeaderAttribute( string header ) { this.header = header; }
+        public HeaderAttribute( string header ) {}
     }
 
     [AttributeUsage( AttributeTargets.Field, Inherited = true, AllowMultiple = false )]
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min;
-        public readonly float max;
-        public RangeAttribute( float min, float max ) { this.min = min; this.max = max; }
+        public RangeAttribute( float min, float max ) {}
     }
 
     [AttributeUsage( AttributeTargets.Field, Inherited = true, AllowMultiple = false )]
     public class TooltipAttribute : PropertyAttribute
     {
-        public readonly string tooltip;
-        public TooltipAttribute( string tooltip ) { this.tooltip = tooltip; }
+        public TooltipAttribute( string tooltip ) {}
     }
 
     [AttributeUsage( AttributeTargets.Class, Inherited = false, AllowMultiple = false )]
@@ -217,7 +171,6 @@ namespace UnityEngine
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     /// <summary>AddComponent adds the named components first when the GameObject lacks them.</summary>
@@ -229,8 +182,6 @@ namespace UnityEngine
         public Type m_Type2;
 
         public RequireComponent( Type requiredComponent ) { m_Type0 = requiredComponent; }
-        public RequireComponent( Type requiredComponent, Type requiredComponent2 ) : this( requiredComponent ) { m_Type1 = requiredComponent2; }
-        public RequireComponent( Type requiredComponent, Type requiredComponent2, Type requiredComponent3 ) : this( requiredComponent, requiredComponent2 ) { m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage( AttributeTargets.Class, Inherited = false, AllowMultiple = false )]
@@ -253,10 +204,6 @@ namespace UnityEngine
         [NonSerialized] private bool m_playing;
         [NonSerialized] private float m_startTime;
 
-        public bool isPlaying { get { return IsAliveSelf(); } }
-        public bool isStopped { get { return !IsAliveSelf(); } }
-
-        public void Play() { Play( true ); }
         public void Play( bool withChildren )
         {
             m_playing = true;
@@ -267,17 +214,6 @@ namespace UnityEngine
                         child.Play( false );
         }
 
-        public void Stop() { Stop( true ); }
-        public void Stop( bool withChildren )
-        {
-            m_playing = false;
-            if( withChildren )
-                foreach( ParticleSystem child in GetComponentsInChildren<ParticleSystem>( true ) )
-                    if( child != this )
-                        child.Stop( false );
-        }
-
-        public bool IsAlive() { return IsAlive( true ); }
         public bool IsAlive( bool withChildren )
         {
             if( IsAliveSelf() )

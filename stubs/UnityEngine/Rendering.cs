@@ -10,17 +10,7 @@ namespace UnityEngine
 
     public sealed class Shader : Object
     {
-        private static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
-
         private Shader() {}
-
-        /// <summary>The shader of this name (every name exists here).</summary>
-        public static Shader Find( string name )
-        {
-            if( !s_shaders.TryGetValue( name, out Shader shader ) || shader == null )
-                s_shaders[name] = shader = new Shader { name = name };
-            return shader;
-        }
     }
 
     public class Material : Object
@@ -33,8 +23,6 @@ namespace UnityEngine
             m_Shader = source.m_Shader;
             name = source.name;
         }
-
-        public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
     }
 
     /// <summary>Stand-in extra: a public constructor, since nothing here draws textures to make sprites from.</summary>
@@ -119,15 +107,6 @@ namespace UnityEngine
                 RecalculateBounds();
         }
 
-        public void Clear()
-        {
-            m_vertices = new Vector3[0];
-            m_normals = new Vector3[0];
-            m_uv = new Vector2[0];
-            m_subMeshes = new List<SubMesh> { new SubMesh() };
-            m_bounds = new Bounds();
-        }
-
         public void RecalculateBounds()
         {
             if( m_vertices.Length == 0 )
@@ -139,26 +118,6 @@ namespace UnityEngine
             foreach( Vector3 v in m_vertices )
                 b.Encapsulate( v );
             m_bounds = b;
-        }
-
-        /// <summary>Each vertex gets the normalised sum of the area-weighted normals of its triangles.</summary>
-        public void RecalculateNormals()
-        {
-            var sums = new Vector3[m_vertices.Length];
-            foreach( SubMesh s in m_subMeshes )
-            {
-                for( int i = 0; i + 2 < s.triangles.Length; i += 3 )
-                {
-                    int a = s.triangles[i], b = s.triangles[i + 1], c = s.triangles[i + 2];
-                    Vector3 face = Vector3.Cross( m_vertices[b] - m_vertices[a], m_vertices[c] - m_vertices[a] );
-                    sums[a] += face;
-                    sums[b] += face;
-                    sums[c] += face;
-                }
-            }
-            for( int i = 0; i < sums.Length; i++ )
-                sums[i] = sums[i].normalized;
-            m_normals = sums;
         }
 
         private void CheckSubMesh( int submesh )
@@ -196,7 +155,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Holds the materials and whether it draws. material/materials copy the shared materials on first
+    /// Holds the materials and whether it draws. material copies the first shared material on first
     /// read so changes stay with this renderer; assigning material makes it this renderer's own.
     /// </summary>
     public class Renderer : Component
@@ -236,21 +195,6 @@ namespace UnityEngine
             {
                 SetFirst( value );
                 Owned.Add( value );
-            }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                for( int i = 0; i < m_Materials.Length; i++ )
-                    MakeOwn( i );
-                return (Material[])m_Materials.Clone();
-            }
-            set
-            {
-                sharedMaterials = value;
-                Owned.AddRange( m_Materials );
             }
         }
 
@@ -310,7 +254,7 @@ namespace UnityEngine
 
     #region Camera and screen
 
-    /// <summary>The screen in pixels; SetResolution changes it (1280x720 at the start).</summary>
+    /// <summary>The screen in pixels (1280x720).</summary>
     public static class Screen
     {
         private static int s_width = 1280;
@@ -318,14 +262,6 @@ namespace UnityEngine
 
         public static int width { get { return s_width; } }
         public static int height { get { return s_height; } }
-        public static bool fullScreen { get; set; } = true;
-
-        public static void SetResolution( int width, int height, bool fullscreen )
-        {
-            s_width = width;
-            s_height = height;
-            fullScreen = fullscreen;
-        }
     }
 
     /// <summary>
@@ -336,7 +272,6 @@ namespace UnityEngine
     {
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
         [NonSerialized] private float m_aspect = -1f;
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
@@ -351,18 +286,12 @@ namespace UnityEngine
             }
         }
 
-        public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = Mathf.Clamp( value, 1e-05f, 179f ); } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
-
-        /// <summary>Width over height: the screen's unless set; ResetAspect goes back to the screen's.</summary>
+        /// <summary>Width over height: the screen's unless set.</summary>
         public float aspect
         {
             get { return m_aspect > 0f ? m_aspect : (float)pixelWidth / pixelHeight; }
             set { m_aspect = value; }
         }
-
-        public void ResetAspect() { m_aspect = -1f; }
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
@@ -387,8 +316,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 ScreenToWorldPoint( Vector3 position ) { return ViewportToWorldPoint( ScreenToViewportPoint( position ) ); }
-
         public Vector3 ViewportToScreenPoint( Vector3 position ) { return new Vector3( position.x * pixelWidth, position.y * pixelHeight, position.z ); }
         public Vector3 ScreenToViewportPoint( Vector3 position ) { return new Vector3( position.x / pixelWidth, position.y / pixelHeight, position.z ); }
 
@@ -405,9 +332,9 @@ namespace UnityEngine
 
     #region Quality
 
-    public enum ShadowQuality { Disable = 0, HardOnly = 1, All = 2 }
+    public enum ShadowQuality { Disable = 0, All = 2 }
 
-    public enum BlendWeights { OneBone = 1, TwoBones = 2, FourBones = 4 }
+    public enum BlendWeights { TwoBones = 2, FourBones = 4 }
 
     /// <summary>The quality settings the game sets for the device; they change nothing else here.</summary>
     public static class QualitySettings

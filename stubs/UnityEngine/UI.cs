@@ -19,10 +19,6 @@ namespace UnityEngine
         [SerializeField] private Vector2 m_Pivot = new Vector2( 0.5f, 0.5f );
         [SerializeField] private Vector2 m_SizeDelta = new Vector2( 100f, 100f );
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
-
         /// <summary>A root screen-space canvas is driven to the screen's size over its scale factor.</summary>
         public Vector2 sizeDelta
         {
@@ -70,7 +66,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0, WorldSpace = 2 }
 
     /// <summary>Draws the UI below it while enabled.</summary>
     [RequireComponent( typeof( RectTransform ) )]
@@ -79,13 +75,11 @@ namespace UnityEngine
         [SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] private Camera m_Camera;
         [SerializeField] private float m_PlaneDistance = 100f;
-        [SerializeField] private int m_SortingOrder;
         [SerializeField] private float m_ScaleFactor = 1f;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
         public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
-        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max( 0.0001f, value ); } }
 
         /// <summary>No other canvas above it.</summary>
@@ -104,12 +98,10 @@ namespace UnityEngine
     /// <summary>Alpha, interactivity and raycast blocking for everything below it.</summary>
     public sealed class CanvasGroup : Behaviour
     {
-        [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private bool m_BlocksRaycasts = true;
         [SerializeField] private bool m_IgnoreParentGroups;
 
-        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01( value ); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
         public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }

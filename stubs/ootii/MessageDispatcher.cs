@@ -8,13 +8,10 @@ namespace com.ootii.Messages
 
     public interface IMessage
     {
-        /// <summary>The message type the listeners registered for.</summary>
-        string Type { get; set; }
     }
 
     public class Message : IMessage
     {
-        public string Type { get; set; }
     }
 
     public static class MessageDispatcher
@@ -61,7 +58,6 @@ namespace com.ootii.Messages
             }
 
             Message message = new Message();
-            message.Type = rType;
 
             // A copy, since handlers may add or remove listeners (for example by deactivating
             // their object).
