@@ -25,7 +25,7 @@ public static partial class Example
     #region Helpers
 
     /// <summary>Adds a component and sets its serialized fields (name, value pairs).</summary>
-    public static T Add<T>( GameObject go, params object[] fields ) where T : Component
+    private static T Add<T>( GameObject go, params object[] fields ) where T : Component
     {
         T component = go.GetComponent<T>();
         if( component == null || typeof( T ) == typeof( PlayAnimation ) )

@@ -29,11 +29,11 @@ public class Effect : ScriptableObject
     }
 
     /// <summary>
-    /// The attributes started by the last OnBeginProcess (the definitions before any).
+    /// The attributes started by the last OnBeginProcess.
     /// </summary>
     public EffectAttributeBase[] Attributes
     {
-        get { return m_appliedAttributes != null ? m_appliedAttributes : m_attributes; }
+        get { return m_appliedAttributes; }
     }
 
     public bool IsFinished

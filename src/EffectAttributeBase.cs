@@ -5,7 +5,7 @@ using UnityEngine;
 /// One change an Effect makes to an enemy for a while. The asset is a definition: Effect starts a
 /// copy of it on each enemy, so every copy keeps its own enemy and state. The copy runs on the
 /// projectiles manager rather than on the enemy, so the change is still undone when the enemy's
-/// own coroutines are stopped at its death; a dead or despawned enemy ends it early.
+/// own coroutines are stopped at its death; a dead enemy ends it early.
 /// </summary>
 public abstract class EffectAttributeBase : ScriptableObject
 {
@@ -60,7 +60,7 @@ public abstract class EffectAttributeBase : ScriptableObject
         {
             yield return null;
 
-            if (m_enemy == null || m_enemy.IsDead || m_enemy.gameObject.activeInHierarchy == false)
+            if (m_enemy.IsDead)
             {
                 break;
             }
@@ -74,11 +74,7 @@ public abstract class EffectAttributeBase : ScriptableObject
         // Removed from the enemy's list before the undo, since RestoreMovement and Unfreeze keep
         // the enemy slowed or stopped for every attribute still listed.
         m_isFinished = true;
-
-        if (m_enemy != null)
-        {
-            m_enemy.OnEffectFinished(this);
-            OnEnd();
-        }
+        m_enemy.OnEffectFinished(this);
+        OnEnd();
     }
 }

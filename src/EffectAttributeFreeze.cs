@@ -15,11 +15,7 @@ public class EffectAttributeFreeze : EffectAttributeBase
     protected override void OnBegin()
     {
         m_enemy.Freeze();
-
-        if (m_frozenMaterial != null)
-        {
-            m_enemy.ChangeMeshMaterial(m_frozenMaterial);
-        }
+        m_enemy.ChangeMeshMaterial(m_frozenMaterial);
     }
 
     /// <summary>
@@ -28,10 +24,6 @@ public class EffectAttributeFreeze : EffectAttributeBase
     protected override void OnEnd()
     {
         m_enemy.Unfreeze();
-
-        if (m_frozenMaterial != null)
-        {
-            m_enemy.RestoreOriginalMeshMaterial();
-        }
+        m_enemy.RestoreOriginalMeshMaterial();
     }
 }

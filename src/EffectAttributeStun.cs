@@ -19,14 +19,11 @@ public class EffectAttributeStun : EffectAttributeBase
     {
         m_enemy.Freeze();
 
-        if (m_indicatorPrefab != null)
-        {
-            ProjectilesManager projectilesManager = GameManager.ProjectilesManager;
-            RectTransform canvas = projectilesManager.EnemyUICanvas;
+        ProjectilesManager projectilesManager = GameManager.ProjectilesManager;
+        RectTransform canvas = projectilesManager.EnemyUICanvas;
 
-            m_indicator = PoolBoss.Spawn(m_indicatorPrefab.transform, Vector3.zero, Quaternion.identity, canvas);
-            m_indicator.GetComponent<EnemyStatusIndicator>().SetIndicator(projectilesManager.EnemyUICamera, m_enemy, canvas);
-        }
+        m_indicator = PoolBoss.Spawn(m_indicatorPrefab.transform, Vector3.zero, Quaternion.identity, canvas);
+        m_indicator.GetComponent<EnemyStatusIndicator>().SetIndicator(projectilesManager.EnemyUICamera, m_enemy, canvas);
     }
 
     /// <summary>
@@ -35,11 +32,6 @@ public class EffectAttributeStun : EffectAttributeBase
     protected override void OnEnd()
     {
         m_enemy.Unfreeze();
-
-        if (m_indicator != null)
-        {
-            PoolBoss.Despawn(m_indicator);
-            m_indicator = null;
-        }
+        PoolBoss.Despawn(m_indicator);
     }
 }

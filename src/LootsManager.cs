@@ -15,7 +15,7 @@ public class LootsManager : MonoBehaviour
 
     [SerializeField] private int        m_maxSoftCurrency   = 5;
 
-    [Tooltip("Shown where the loot drops; optional")]
+    [Tooltip("Shown where the loot drops")]
     [SerializeField] private GameObject m_lootPrefab        = null;
 
     #endregion
@@ -33,11 +33,7 @@ public class LootsManager : MonoBehaviour
 
         int softCurrency = Random.Range(m_minSoftCurrency, m_maxSoftCurrency + 1);
 
-        if (m_lootPrefab != null)
-        {
-            PoolBoss.SpawnInPool(m_lootPrefab.transform, enemy.CachedTransform.position, Quaternion.identity);
-        }
-
+        PoolBoss.SpawnInPool(m_lootPrefab.transform, enemy.CachedTransform.position, Quaternion.identity);
         GameManager.StatsManager.CollectedSoftCurrency += softCurrency;
     }
 }

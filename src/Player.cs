@@ -87,8 +87,7 @@ public class Player : MonoBehaviour
             return;
         }
 
-        float reduction = Mathf.Clamp(GameDataMain.PlayerData.DamageReduction, 0f, 100f);
-        m_health -= damage - damage * reduction / 100f;
+        m_health -= damage - damage * GameDataMain.PlayerData.DamageReduction / 100f;
 
         if (m_health < 0f)
         {

@@ -59,16 +59,10 @@ public class PlayerShooting : MonoBehaviour
 
     private void Shoot(Vector3 targetPosition)
     {
-        Vector3 originPosition = m_bow.position;
-        if (targetPosition == originPosition)
-        {
-            return;
-        }
-
         Player player = GameManager.Player;
 
         Transform projectileTransform = GameManager.ProjectilesManager.CreateProjectile(m_projectilePrefab);
-        projectileTransform.position = originPosition;
+        projectileTransform.position = m_bow.position;
         projectileTransform.LookAt(targetPosition);
         // The shooter's tag, as enemies mark theirs; only "Enemy" shots are ignored by enemies.
         projectileTransform.tag = gameObject.tag;
@@ -79,8 +73,7 @@ public class PlayerShooting : MonoBehaviour
 
         m_lastProjectile = projectile;
 
-        float shotsPerSecond = Mathf.Max(player.AttackSpeed * m_shotsPerSecondPerSpeed, 0.01f);
-        m_cooldown = 1f / shotsPerSecond;
+        m_cooldown = 1f / (player.AttackSpeed * m_shotsPerSecondPerSpeed);
     }
 
     /// <summary>

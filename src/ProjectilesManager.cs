@@ -44,11 +44,6 @@ public class ProjectilesManager : MonoBehaviour
         for (int i = m_projectiles.Count - 1; i >= 0; --i)
         {
             Projectile projectile = m_projectiles[i];
-            if (projectile.IsActive == false)
-            {
-                continue;
-            }
-
             projectile.Move(deltaTime);
 
             if (projectile.tag == "Enemy" && projectile.transform.position.z <= barricadeZ)
@@ -75,26 +70,24 @@ public class ProjectilesManager : MonoBehaviour
     {
         Transform projectileTransform = PoolBoss.SpawnInPool(prefab.transform, Vector3.zero, Quaternion.identity);
 
-        Projectile projectile = projectileTransform.GetComponent<Projectile>();
-        projectile.Deactivate();
-        m_projectiles.Add(projectile);
+        m_projectiles.Add(projectileTransform.GetComponent<Projectile>());
 
         return projectileTransform;
     }
 
     /// <summary>
-    /// A projectile counts once: a second body part met in the same frame finds it spent. An enemy
-    /// that can't receive damage (a dodging boss) lets it fly on.
+    /// A projectile counts once: a second body part met in the same frame finds it inactive. An
+    /// enemy that can't receive damage (a dodging boss) lets it fly on.
     /// </summary>
     public void OnEnemyHit(Projectile projectile, Enemy enemy, EnemyBody body)
     {
-        if (projectile.IsActive == false || enemy == null || enemy.CanReceiveDamage == false)
+        if (projectile.IsActive == false || enemy.CanReceiveDamage == false)
         {
             return;
         }
 
         // The bar is spawned before the damage so that this first hit already shows on it.
-        if (enemy.HasHealthBar() == false && enemy.HealthBarPrefab != null)
+        if (enemy.HasHealthBar() == false)
         {
             Transform healthBarTransform = PoolBoss.Spawn(enemy.HealthBarPrefab.transform, Vector3.zero, Quaternion.identity, m_enemyUICanvas);
             EnemyHealthBar healthBar = healthBarTransform.GetComponent<EnemyHealthBar>();
@@ -105,10 +98,7 @@ public class ProjectilesManager : MonoBehaviour
         enemy.ApplyDamage(projectile.Damage * body.DamagePercentage / 100f);
 
         // A killed enemy ignores the effects.
-        if (projectile.Effects.Count > 0)
-        {
-            enemy.ApplyEffects(projectile.Effects);
-        }
+        enemy.ApplyEffects(projectile.Effects);
 
         DespawnProjectile(projectile);
     }
@@ -128,13 +118,8 @@ public class ProjectilesManager : MonoBehaviour
     {
         for (int i = m_projectiles.Count - 1; i >= 0; --i)
         {
-            if (m_projectiles[i] != null)
-            {
-                DespawnProjectile(m_projectiles[i]);
-            }
+            DespawnProjectile(m_projectiles[i]);
         }
-
-        m_projectiles.Clear();
     }
 
     #endregion

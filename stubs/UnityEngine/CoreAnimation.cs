@@ -92,9 +92,12 @@ namespace UnityEngine
             AnimationState state = this[animation];
             if( state == null || !isActiveAndEnabled )
                 return false;
+            // A clip that is already playing goes on; another one starts from its beginning.
             foreach( AnimationState s in States )
-                s.m_playing = false;
-            state.time = 0f;
+                if( s != state )
+                    s.m_playing = false;
+            if( !state.m_playing )
+                state.time = 0f;
             state.m_playing = state.enabled = true;
             if( !s_all.Contains( this ) )
                 s_all.Add( this );

@@ -17,15 +17,7 @@ namespace SG.Animations
         private void Awake()
         {
             m_animation = GetComponent<Animation>();
-
-            // The search starts above this object: an Enemy on the same object already receives the
-            // events itself and must not get them twice.
-            Transform parent = transform.parent;
-            while (parent != null && m_enemy == null)
-            {
-                m_enemy = parent.GetComponent<Enemy>();
-                parent = parent.parent;
-            }
+            m_enemy = GetComponentInParent<Enemy>();
         }
 
         /// <summary>
@@ -42,8 +34,7 @@ namespace SG.Animations
 
             if (m_playAnimations == null)
             {
-                Component owner = (m_enemy != null) ? (Component)m_enemy : this;
-                m_playAnimations = owner.GetComponentsInChildren<PlayAnimation>(true);
+                m_playAnimations = m_enemy.GetComponentsInChildren<PlayAnimation>(true);
             }
 
             for (int i = 0; i < m_playAnimations.Length; ++i)
@@ -58,51 +49,32 @@ namespace SG.Animations
 
         private void OnIdleAnimFinished()
         {
-            if (m_enemy != null)
-            {
-                m_enemy.OnIdleAnimFinished();
-            }
+            m_enemy.OnIdleAnimFinished();
         }
 
         private void OnAttackInAnimFinished()
         {
-            if (m_enemy != null)
-            {
-                m_enemy.OnAttackInAnimFinished();
-            }
+            m_enemy.OnAttackInAnimFinished();
         }
 
         private void OnAttackOutAnimFinished()
         {
-            if (m_enemy != null)
-            {
-                m_enemy.OnAttackOutAnimFinished();
-            }
+            m_enemy.OnAttackOutAnimFinished();
         }
 
         private void OnHitAnimFinished()
         {
-            if (m_enemy != null)
-            {
-                m_enemy.OnHitAnimFinished();
-            }
+            m_enemy.OnHitAnimFinished();
         }
 
         private void OnDieAnimFinished()
         {
-            if (m_enemy != null)
-            {
-                m_enemy.OnDieAnimFinished();
-            }
+            m_enemy.OnDieAnimFinished();
         }
 
         private void OnHealingInAnimFinished()
         {
-            EnemyHealer healer = m_enemy as EnemyHealer;
-            if (healer != null)
-            {
-                healer.OnHealingInAnimFinished();
-            }
+            ((EnemyHealer)m_enemy).OnHealingInAnimFinished();
         }
 
         #endregion

@@ -20,7 +20,7 @@ namespace SG.Animations
         private AnimationsSpeedController   m_speedController = null;
 
         /// <summary>
-        /// Restarts the clip from its beginning, stopping the other clips of the model.
+        /// Plays the clip, stopping the other clips of the model.
         /// </summary>
         public void Play()
         {
@@ -33,19 +33,12 @@ namespace SG.Animations
         /// </summary>
         public void ApplySpeed()
         {
-            AnimationState state = m_animation[m_clipName];
-            if (state == null)
-            {
-                return;
-            }
-
             if (m_speedController == null)
             {
                 m_speedController = m_animation.GetComponent<AnimationsSpeedController>();
             }
 
-            float factor = (m_speedController != null) ? m_speedController.Speed : 1f;
-            state.speed = m_speed * factor;
+            m_animation[m_clipName].speed = m_speed * m_speedController.Speed;
         }
 
         /// <summary>
