@@ -4,7 +4,7 @@ using RENNOTIA.Save;
 
 /// <summary>
 /// This holds the player's barricade level, owned weapons and potions with their equip slots.
-/// Definitions come from Resources; the save keeps only levels, ownership and quantities.
+/// Definitions come from Resources; the save keeps only IDs, the level, ownership and quantities.
 /// </summary>
 public class GameDataInventory
 {
@@ -40,8 +40,7 @@ public class GameDataInventory
     {
         m_playerData = playerData;
 
-        UnityEngine.Object[] barricadeDefs = Resources.LoadAll("Definitions/Barricades", typeof(ItemBarricadeDef));
-        m_barricadeDef = barricadeDefs.Length > 0 ? barricadeDefs[0] as ItemBarricadeDef : null;
+        m_barricadeDef = Resources.LoadAll("Definitions/Barricades", typeof(ItemBarricadeDef))[0] as ItemBarricadeDef;
 
         m_weaponDefs = new Dictionary<string, ItemDef>();
         UnityEngine.Object[] weaponDefs = Resources.LoadAll("Definitions/Weapons", typeof(ItemDef));
@@ -143,32 +142,21 @@ public class GameDataInventory
     }
 
     /// <summary>
-    /// Null for an empty slot or a slot index out of range.
+    /// Null for an empty slot.
     /// </summary>
     public InventoryItem GetEquippedPotion(int slotIndex)
     {
-        if (slotIndex >= 0 && slotIndex < m_potionSlots.Length)
-        {
-            return m_potionSlots[slotIndex];
-        }
-
-        return null;
+        return m_potionSlots[slotIndex];
     }
 
     public void EquipPotion(InventoryItem potionItem, int slotIndex)
     {
-        if (slotIndex >= 0 && slotIndex < m_potionSlots.Length)
-        {
-            m_potionSlots[slotIndex] = potionItem;
-        }
+        m_potionSlots[slotIndex] = potionItem;
     }
 
     public void SetPotionSlotEmpty(int slotIndex)
     {
-        if (slotIndex >= 0 && slotIndex < m_potionSlots.Length)
-        {
-            m_potionSlots[slotIndex] = null;
-        }
+        m_potionSlots[slotIndex] = null;
     }
 
     // PROPERTIES

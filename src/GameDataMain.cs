@@ -114,7 +114,8 @@ public class GameDataMain : MonoBehaviour
 
     private void SaveData()
     {
-        if (s_playerData == null || m_saveFile == null)
+        // Nothing is saved before the data has been created.
+        if (m_saveFile == null)
         {
             return;
         }

@@ -42,26 +42,15 @@ public class Overlay_TopBar : UIScreen
         s_instance = this;
     }
 
-    private void OnDestroy()
-    {
-        if (s_instance == this)
-        {
-            s_instance = null;
-        }
-    }
-
     /// <summary>
-    /// The bar starts out with the player data, once there is some.
+    /// The bar starts out with the player data, which the persistent scene has created by then.
     /// </summary>
     [HideInInspector]
     public override void OnLoaded()
     {
         base.OnLoaded();
 
-        if (GameDataMain.PlayerData != null)
-        {
-            UpdateAll(true);
-        }
+        UpdateAll(true);
     }
 
     public void UpdateAll(bool immediate)

@@ -61,7 +61,7 @@ public class ZonesManager : MonoBehaviour
         get
         {
             Zone zone = CurrentZone;
-            return zone.Bosses != null && zone.Bosses.Length > 0 && m_daysWonInZone >= zone.Days - 1;
+            return zone.Bosses.Length > 0 && m_daysWonInZone >= zone.Days - 1;
         }
     }
 

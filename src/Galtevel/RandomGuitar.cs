@@ -27,10 +27,8 @@ namespace Galtevel
 
         private void Start()
         {
+            // The menu scene loads after the persistent scene has created the settings.
             GameDataSettings settings = GameDataMain.Settings;
-            if (settings == null)
-                return;
-
             SetVolume(settings.MusicVolume);
 
             if (settings.IsMusicMuted)
@@ -39,19 +37,11 @@ namespace Galtevel
             }
         }
 
-        private void OnDestroy()
-        {
-            if (s_instance == this)
-            {
-                s_instance = null;
-            }
-        }
-
         private void Update()
         {
             // A paused source does not report isPlaying either, so the pause flag keeps the next
             // clip from starting.
-            if (m_paused || m_audioSource.isPlaying || m_clips == null || m_clips.Length == 0)
+            if (m_paused || m_audioSource.isPlaying)
                 return;
 
             PlayNextClip();

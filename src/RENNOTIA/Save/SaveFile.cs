@@ -60,10 +60,6 @@ namespace RENNOTIA.Save
         /// </summary>
         public void Save()
         {
-            string directory = Path.GetDirectoryName( m_filePath );
-            if( !string.IsNullOrEmpty( directory ) )
-                Directory.CreateDirectory( directory );
-
             string tempPath = m_filePath + ".tmp";
             File.WriteAllText( tempPath, JsonSerializer.Serialize( m_values, new JsonSerializerOptions { WriteIndented = true } ) );
             File.Move( tempPath, m_filePath, true );
@@ -78,17 +74,10 @@ namespace RENNOTIA.Save
             if( !m_values.TryGetValue( key, out text ) )
                 return defaultValue;
 
-            try
-            {
-                if( typeof( T ).IsEnum )
-                    return (T)Enum.Parse( typeof( T ), text );
+            if( typeof( T ).IsEnum )
+                return (T)Enum.Parse( typeof( T ), text );
 
-                return (T)Convert.ChangeType( text, typeof( T ), CultureInfo.InvariantCulture );
-            }
-            catch( Exception )
-            {
-                return defaultValue;
-            }
+            return (T)Convert.ChangeType( text, typeof( T ), CultureInfo.InvariantCulture );
         }
 
         public void Write<T>( string key, T value )

@@ -15,7 +15,7 @@ namespace RENNOTIA.SceneManager
     /// </summary>
     public class Manager : MonoBehaviour 
     {
-        [SerializeField] private string m_loadingSceneName = "s_loading_screen";
+        private const string LOADING_SCENE_NAME = "s_loading_screen";
 
         private static Manager s_instance;
 
@@ -33,12 +33,6 @@ namespace RENNOTIA.SceneManager
         private void Awake()
         {
             s_instance = this;
-        }
-
-        private void OnDestroy()
-        {
-            if( s_instance == this )
-                s_instance = null;
         }
 
         #endregion
@@ -94,11 +88,8 @@ namespace RENNOTIA.SceneManager
         /// </summary>
         public static SceneBase GetSceneByName( string sceneName )
         {
-            if( string.IsNullOrEmpty( sceneName ) )
-                return null;
-
             Scene scene = UnitySceneManager.GetSceneByName( sceneName );
-            if( !scene.IsValid() || !scene.isLoaded )
+            if( !scene.isLoaded )
                 return null;
 
             GameObject[] roots = scene.GetRootGameObjects();
@@ -136,19 +127,11 @@ namespace RENNOTIA.SceneManager
 
         /// <summary>
         /// Closes the loading screen, which then shows the scenes it was given. onClosed runs when
-        /// it has closed, or at once when no loading screen is loaded.
+        /// it has closed.
         /// </summary>
         public static void CloseLoadingScene( Action onClosed )
         {
-            SceneBase loadingScreen = GetSceneByName( s_instance.m_loadingSceneName );
-            if( loadingScreen == null )
-            {
-                if( onClosed != null )
-                    onClosed();
-                return;
-            }
-
-            loadingScreen.Close( onClosed );
+            GetSceneByName( LOADING_SCENE_NAME ).Close( onClosed );
         }
 
         #endregion
@@ -167,18 +150,14 @@ namespace RENNOTIA.SceneManager
             if( UnitySceneManager.GetSceneByName( sceneName ).isLoaded )
                 yield break;
 
-            // The engine returns no operation, and logs an error, for a scene it does not know.
             AsyncOperation operation = UnitySceneManager.LoadSceneAsync( sceneName, LoadSceneMode.Additive );
-            if( operation == null )
-                yield break;
 
             m_scenesLoading.Add( sceneName );
             while( !operation.isDone )
                 yield return null;
             m_scenesLoading.Remove( sceneName );
 
-            if( !m_loadedScenes.Contains( sceneName ) )
-                m_loadedScenes.Add( sceneName );
+            m_loadedScenes.Add( sceneName );
 
             SceneBase scene = GetSceneByName( sceneName );
             if( scene != null )
@@ -200,7 +179,7 @@ namespace RENNOTIA.SceneManager
             m_loadedScenes.Remove( sceneName );
 
             AsyncOperation operation = UnitySceneManager.UnloadSceneAsync( sceneName );
-            while( operation != null && !operation.isDone )
+            while( !operation.isDone )
                 yield return null;
         }
 
@@ -250,15 +229,9 @@ namespace RENNOTIA.SceneManager
 
         private IEnumerator ShowLoadingSceneCoroutine( LoadingScreenData data )
         {
-            yield return LoadSceneCoroutine( m_loadingSceneName );
+            yield return LoadSceneCoroutine( LOADING_SCENE_NAME );
 
-            LoadingScreen loadingScreen = GetSceneByName( m_loadingSceneName ) as LoadingScreen;
-            if( loadingScreen == null )
-            {
-                Debug.LogWarning( "[SceneManager] Scene " + m_loadingSceneName + " holds no LoadingScreen." );
-                yield break;
-            }
-
+            LoadingScreen loadingScreen = (LoadingScreen)GetSceneByName( LOADING_SCENE_NAME );
             loadingScreen.PrepareLoading( data );
 
             // A screen already up has started loading in PrepareLoading; showing it would run its
