@@ -32,12 +32,11 @@ public class ItemBarricadeDef : ItemDef
 	//----------------------------------------
 
 	/// <summary>
-	/// Levels start at 1; a level past the last gives the last level's health.
+	/// Levels start at 1.
 	/// </summary>
 	public float GetHealth(int level)
 	{
-		int index = Mathf.Clamp(level - 1, 0, m_healthPerLevel.Length - 1);
-		return m_healthPerLevel[index];
+		return m_healthPerLevel[level - 1];
 	}
 
 	#endregion

@@ -98,9 +98,6 @@ public class ZonesManager : MonoBehaviour
     {
         m_currentZoneIndex = saveFile.Read<int>(tag + ".ZonesManager.CurrentZone", m_currentZoneIndex);
         m_daysWonInZone = saveFile.Read<int>(tag + ".ZonesManager.DaysWonInZone", m_daysWonInZone);
-
-        // A save from a build with more zones stays in the last zone.
-        m_currentZoneIndex = Mathf.Clamp(m_currentZoneIndex, 0, m_zones.Length - 1);
     }
 
     public void Save(SaveFile saveFile, string tag)

@@ -166,15 +166,10 @@ public class ProgressionTests : EngineTest
         Assert.Same( zones[1], manager.CurrentZone );
         Assert.False( manager.IsBossBattle );
         CloseApp();
-
-        // A save from a build with more zones stays in the last zone this build has.
-        WriteSave( save, new Dictionary<string, string> { { "GameDataPlayerRanger.ZonesManager.CurrentZone", "7" }, { "GameDataMain.GameDataVersion", "4" } } );
-        StartGame( zones );
-        Assert.Same( zones[1], ZonesManager.Instance.CurrentZone );
     }
 
     [Fact]
-    public void OnlyGoingToTheBackgroundSavesAndADamagedSaveStartsANewGame()
+    public void OnlyGoingToTheBackgroundSaves()
     {
         string save = NewSaveFolder();
         GameDataPlayer player = StartGame();
@@ -187,14 +182,6 @@ public class ProgressionTests : EngineTest
         CloseApp();
 
         Assert.Equal( 40, StartGame().GetCurrency( Soft ) );
-        CloseApp();
-
-        File.WriteAllText( save, "{ \"GameDataPlayerRanger.SoftCurrency\": " );
-        GameDataPlayer fresh = StartGame();
-        Assert.Equal( 0, fresh.GetCurrency( Soft ) );
-        Assert.Equal( 1, fresh.PlayerLevel );
-        Assert.True( fresh.QuestsData.GetQuest( "progressive_quest1" ).IsActive() );
-        Assert.Equal( GameDataMain.CURRENT_GAME_DATA_VERSION, GameDataMain.GameDataVersion );
     }
     #endregion
 

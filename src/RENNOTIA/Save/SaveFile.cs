@@ -30,7 +30,7 @@ namespace RENNOTIA.Save
 
         /// <summary>
         /// Replaces the values in memory with the file's. Returns false (and keeps no values) when
-        /// there is no file yet or it cannot be read.
+        /// there is no file yet.
         /// </summary>
         public bool Load()
         {
@@ -39,30 +39,16 @@ namespace RENNOTIA.Save
             if( !File.Exists( m_filePath ) )
                 return false;
 
-            try
-            {
-                Dictionary<string, string> values = JsonSerializer.Deserialize<Dictionary<string, string>>( File.ReadAllText( m_filePath ) );
-                if( values != null )
-                    m_values = values;
-                return true;
-            }
-            catch( Exception e )
-            {
-                // A damaged save starts over rather than stopping the game.
-                UnityEngine.Debug.LogWarning( "SaveFile: could not read " + m_filePath + ": " + e.Message );
-                return false;
-            }
+            m_values = JsonSerializer.Deserialize<Dictionary<string, string>>( File.ReadAllText( m_filePath ) );
+            return true;
         }
 
         /// <summary>
-        /// Writes every value to the file, through a temporary file so a crash never leaves half a
-        /// save behind.
+        /// Writes every value to the file.
         /// </summary>
         public void Save()
         {
-            string tempPath = m_filePath + ".tmp";
-            File.WriteAllText( tempPath, JsonSerializer.Serialize( m_values, new JsonSerializerOptions { WriteIndented = true } ) );
-            File.Move( tempPath, m_filePath, true );
+            File.WriteAllText( m_filePath, JsonSerializer.Serialize( m_values, new JsonSerializerOptions { WriteIndented = true } ) );
         }
 
         /// <summary>
