@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DG.Tweening;
 using RENNOTIA.SceneManager;
 using UnityEngine;
@@ -28,11 +29,9 @@ public class Overlay_TopBar : UIScreen
     private int m_softCurrency;
     private int m_hardCurrency;
 
-    // Only the latest tween of each value may write it, so a newer update takes over from an
-    // older count-up still running.
-    private Tweener m_experienceTweener;
-    private Tweener m_softCurrencyTweener;
-    private Tweener m_hardCurrencyTweener;
+    // Only the latest tween of each value (by its Text) may write it, so a newer update takes over
+    // from an older count-up still running.
+    private readonly Dictionary<Text, Tweener> m_tweeners = new Dictionary<Text, Tweener>();
 
     public static Overlay_TopBar Instance { get { return s_instance; } }
 
@@ -74,19 +73,7 @@ public class Overlay_TopBar : UIScreen
         m_attributePointsText.text = attributePoints.ToString();
         m_nextLevelExperience = nextLevelExperience;
 
-        m_experienceTweener = null;
-        if (immediate)
-        {
-            SetExperience(experience);
-            return;
-        }
-
-        Tweener tweener = null;
-        tweener = DOTween.To(() => m_experience, value => { if (m_experienceTweener == tweener) SetExperience(value); }, experience, m_countDuration)
-                        .SetUpdate(true)
-                        .SetEase(Ease.Linear);
-        m_experienceTweener = tweener;
-        tweener.Play();
+        Count(m_experienceText, () => m_experience, SetExperience, experience, immediate);
     }
 
     public void UpdateCurrency(bool immediate)
@@ -100,51 +87,37 @@ public class Overlay_TopBar : UIScreen
         int amount = GameDataMain.PlayerData.GetCurrency(currency);
         if (currency == GameDataPlayer.ECurrency.Soft)
         {
-            CountSoftCurrency(amount, immediate);
+            Count(m_softCurrencyText, () => m_softCurrency, SetSoftCurrency, amount, immediate);
         }
         else
         {
-            CountHardCurrency(amount, immediate);
+            Count(m_hardCurrencyText, () => m_hardCurrency, SetHardCurrency, amount, immediate);
         }
     }
 
     public void UpdateCurrency(int softCurrency, int hardCurrency, bool immediate)
     {
-        CountSoftCurrency(softCurrency, immediate);
-        CountHardCurrency(hardCurrency, immediate);
+        Count(m_softCurrencyText, () => m_softCurrency, SetSoftCurrency, softCurrency, immediate);
+        Count(m_hardCurrencyText, () => m_hardCurrency, SetHardCurrency, hardCurrency, immediate);
     }
 
-    private void CountSoftCurrency(int amount, bool immediate)
+    /// <summary>
+    /// Sets the value at once, or counts it up to the new one with a tween on unscaled time.
+    /// </summary>
+    private void Count(Text text, DOGetter<int> getter, DOSetter<int> setter, int amount, bool immediate)
     {
-        m_softCurrencyTweener = null;
+        m_tweeners.Remove(text);
         if (immediate)
         {
-            SetSoftCurrency(amount);
+            setter(amount);
             return;
         }
 
         Tweener tweener = null;
-        tweener = DOTween.To(() => m_softCurrency, value => { if (m_softCurrencyTweener == tweener) SetSoftCurrency(value); }, amount, m_countDuration)
+        tweener = DOTween.To(getter, value => { Tweener latest; if (m_tweeners.TryGetValue(text, out latest) && latest == tweener) setter(value); }, amount, m_countDuration)
                         .SetUpdate(true)
                         .SetEase(Ease.Linear);
-        m_softCurrencyTweener = tweener;
-        tweener.Play();
-    }
-
-    private void CountHardCurrency(int amount, bool immediate)
-    {
-        m_hardCurrencyTweener = null;
-        if (immediate)
-        {
-            SetHardCurrency(amount);
-            return;
-        }
-
-        Tweener tweener = null;
-        tweener = DOTween.To(() => m_hardCurrency, value => { if (m_hardCurrencyTweener == tweener) SetHardCurrency(value); }, amount, m_countDuration)
-                        .SetUpdate(true)
-                        .SetEase(Ease.Linear);
-        m_hardCurrencyTweener = tweener;
+        m_tweeners[text] = tweener;
         tweener.Play();
     }
 
