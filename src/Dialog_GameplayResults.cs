@@ -190,8 +190,8 @@ public class Dialog_GameplayResults : UIScreen
 
     /// <summary>
     /// This jumps every tally to its final value. Completing a tween also fires its OnComplete,
-    /// which may start the next tween, and those are completed below in turn. The texts are then
-    /// set directly in case a tween was never created.
+    /// which may start the next tween, and those are completed below in turn. The counts and texts
+    /// are then set directly in case a tween was never created, so no tally counts again.
     /// </summary>
     public void SkipStats()
     {
@@ -209,10 +209,10 @@ public class Dialog_GameplayResults : UIScreen
         if (m_hardCurrencyTweener != null)
             m_hardCurrencyTweener.Complete();
 
-        m_killsText.text = gameStatsManager.EnemyKills.ToString();
-        m_expText.text = (gameStatsManager.EarnedExperience + gameStatsManager.BossExperience).ToString();
-        m_softCurrencyText.text = gameStatsManager.TotalEarnedSoftCurrency.ToString();
-        m_hardCurrencyText.text = (gameStatsManager.EarnedHardCurrency + gameStatsManager.BossHardCurrency).ToString();
+        SetKillsCount(gameStatsManager.EnemyKills);
+        SetExperienceCount(gameStatsManager.EarnedExperience + gameStatsManager.BossExperience);
+        SetSoftCurrencyCount(gameStatsManager.TotalEarnedSoftCurrency);
+        SetHardCurrencyCount(gameStatsManager.EarnedHardCurrency + gameStatsManager.BossHardCurrency);
 
         Overlay_TopBar topBar = Overlay_TopBar.Instance;
         topBar.UpdateCurrency(true);

@@ -220,8 +220,13 @@ public class BattleTests : ExampleTest
         Assert.Equal( "LEVEL UP!", UIText( Example.LevelUp, "Title" ) );
         Assert.Equal( "2", UIText( Example.LevelUp, "Level" ) );
         Assert.False( Example.Find<Transform>( Example.Results, "UI" ).gameObject.activeSelf );
+        string gold = UIText( Example.Results, "Gold" );
         Assert.True( Example.Press( Example.LevelUp, "Continue" ) );
-        Assert.True( Example.Play( Example.ResultsCounted, 10f, false ) );
+        // Nothing counts again after the skip.
+        var shown = new HashSet<string>();
+        Example.Play( () => false, 3f, false, () => shown.Add( UIText( Example.Results, "Gold" ) + "/" + UIText( Example.Results, "Crystals" ) ) );
+        Assert.Equal( new[] { gold + "/1" }, shown );
+        Assert.True( Example.ResultsCounted() );
         Assert.True( Example.Find<Transform>( Example.Results, "UI" ).gameObject.activeSelf );
 
         // The video doubles the day's crystal reward on a win.
