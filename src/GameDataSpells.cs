@@ -60,12 +60,12 @@ public class GameDataSpells
 
                 m_spells.Add(spellDef.ID, spell);
 
-                // A slot index of -1 means the spell is not equipped. Equipping replaces the slot
-                // object with the spell item itself.
+                // A slot index of -1 means the spell is not equipped. Equipping sets the slot's
+                // definition, as EquipSpell does.
                 int slotIndex = saveFile.Read<int>(string.Format("{0}.GameDataSpells.{1}.SpellSlot", m_playerData.SaveDataTag, spellDef.ID), -1);
                 if (slotIndex > -1)
                 {
-                    m_spellSlots[slotIndex] = spell;
+                    m_spellSlots[slotIndex].ItemDef = spellDef;
                 }
             }
         }

@@ -100,6 +100,12 @@ public class ProgressionTests : EngineTest
         Assert.True( loaded.Spells.HasSpellSlot( 2 ) );
         Assert.False( loaded.Spells.HasSpellSlot( 1 ) );
         Assert.Equal( "spell_push", loaded.Spells.GetEquippedSpell( 2 ).ItemDef.ID );
+        // Another spell into the slot does not take the loaded spell's own item (level 2) with it.
+        var freeze = Resources.Load<ItemSpellDef>( "Definitions/Spells/spell_freeze" );
+        loaded.Spells.AddSpell( freeze );
+        loaded.Spells.EquipSpell( freeze, 2 );
+        Assert.Equal( 1, loaded.Spells.GetEquippedSpell( 2 ).Level );
+        Assert.Equal( 2, loaded.Spells.GetSpellLevel( push ) );
         Assert.Equal( 3, loaded.Inventory.GetEquippedPotion( 1 ).Quantity );
         Assert.Equal( "potion_speed", loaded.Inventory.GetEquippedPotion( 1 ).ItemDef.ID );
         Assert.Null( loaded.Inventory.GetEquippedPotion( 0 ) );
