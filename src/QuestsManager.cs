@@ -598,7 +598,7 @@ public class QuestsManager : MonoBehaviour
                 {
                     
                     // Check how much xp the player still needs to reach next player level
-                    int requiredXPToLevelUp3 = m_playerData.GetNextLevelExperienceRequired(3) - m_playerData.PlayerExperience;
+                    int requiredXPToLevelUp3 = m_playerData.GetNextLevelExperienceRequired(2) - m_playerData.PlayerExperience;
                     
                     // If he still needs less than the xp he is going to give him with this quest and plus the one to kill minions
                     // Then we consider the user 
@@ -635,7 +635,7 @@ public class QuestsManager : MonoBehaviour
                 }else if (initialPlayerLevel == 3)
                 {
                     // Check how much xp the player still needs to reach next player level
-                    int requiredXPToLevelUp3 = m_playerData.GetNextLevelExperienceRequired(4) - m_playerData.PlayerExperience;
+                    int requiredXPToLevelUp3 = m_playerData.GetNextLevelExperienceRequired(3) - m_playerData.PlayerExperience;
                     
                     // If he still needs less than the xp he is going to give him with this quest and plus the one to upgrade barricade
                     // Then we consider the user

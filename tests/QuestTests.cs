@@ -143,6 +143,24 @@ public class QuestTests : EngineTest
         Assert.True( Quest( 6 ).IsActive() );
     }
 
+    [Theory]
+    [InlineData( 2, 50, 5 )]
+    [InlineData( 3, 70, 9 )]
+    public void OldSaveCloseToTheNextLevelHasItsXPQuestDone( int level, int experience, int quest )
+    {
+        // Level 2 needs 93 XP (43 left < 30 + 15), level 3 needs 148 (78 left < 50 + 30).
+        string save = NewSaveFolder();
+        WriteSave( save, new Dictionary<string, string>
+        {
+            { "GameDataMain.GameDataVersion", "3" },
+            { "GameDataPlayerRanger.PlayerLevel", level.ToString() },
+            { "GameDataPlayerRanger.PlayerExperience", experience.ToString() },
+            { "GameDataPlayerRanger.CurrentDayToSurvive", "5" },
+        } );
+        StartGame();
+        Assert.True( Quest( quest ).IsRewardClaimed() );
+    }
+
     [Fact]
     public void LevelUpFromAClaimBringsBackOnlyAMenuThatWasShown()
     {
