@@ -30,8 +30,8 @@ public class LevelDataGenerator : MonoBehaviour
         LevelData levelData = new LevelData();
 
         List<Enemy> eligibleEnemies = new List<Enemy>();
-        // enemies must have at least one element. The weakest-enemy fallback is enemies[0] until a
-        // cheaper eligible melee enemy is found.
+        // enemies must have at least one element. The weakest-enemy fallback is enemies[0] until an
+        // eligible melee enemy is found.
         Enemy weakestEnemy = enemies[0];
 
         // For example, score 100 at 20% sets the strongest allowed difficulty to 20, floored at 1.
@@ -42,7 +42,7 @@ public class LevelDataGenerator : MonoBehaviour
 
         int weakestEnemyScore = (int)((m_weakestEnemyPct * score) / 100.0f);
 
-        int weakestPowerScore = strongestEnemyScore;
+        int weakestPowerScore = strongestEnemyScore + 1;
 
         int lowestUnderWeakestScore = 0;
 

@@ -29,6 +29,9 @@ public class ProgressionTests : EngineTest
         Assert.Equal( 0, day1.MaxEnemiesSpawnAtOnce );
         Assert.Equal( 3.9f, day1.SpawnTime, 4 );
         Assert.Equal( 10, day1.MaxEnemiesOnBattlefield );
+        // A melee enemy at the strongest allowed score is the weakest, whatever the zone lists first.
+        LevelData ogreFirst = generator.GenerateLevelData( 5, new[] { EnemyPrefab( "Ogre", 4 ), grunt }, new Enemy[0], false );
+        Assert.Equal( 5, ogreFirst.GetEnemyData( grunt ).MaxCount );
 
         zones.OnGameSuccess();
         LevelData bossDay = generator.GenerateLevelData( 5, zones.CurrentZone.Enemies, zones.CurrentZone.Bosses, zones.IsBossBattle );
