@@ -549,7 +549,7 @@ public class Enemy : MonoBehaviour
         if(m_attackCooldownState == CooldownState.On)
         {
             m_attackCooldownState = CooldownState.PreparingToAttack;
-            StartCoroutine(PrepareAttackCoroutine());
+            m_prepareAttackCoroutine = StartCoroutine(PrepareAttackCoroutine());
         }
     }
 
@@ -565,6 +565,10 @@ public class Enemy : MonoBehaviour
             m_onIdle.Invoke();
         }
 
+        if (m_attackCooldownState == CooldownState.PreparingToAttack)
+        {
+            StopCoroutine(m_prepareAttackCoroutine);
+        }
         m_attackCooldownState = CooldownState.On;
     }
 
@@ -812,6 +816,7 @@ public class Enemy : MonoBehaviour
     private bool                                m_waitedForIdleAnimToFinish = false;
     protected bool                              m_reachedTarget             = false;
     protected CooldownState                     m_attackCooldownState       = CooldownState.On;
+    private Coroutine                           m_prepareAttackCoroutine    = null;
 
     protected EnemyHealthBar                    m_healthBar         = null;
     private AnimationsSpeedController           m_animationSpeedController  = null;

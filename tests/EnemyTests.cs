@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -46,6 +47,39 @@ public class EnemyTests : ExampleTest
         float health = BarricadeHealth;
         Assert.True( Example.Play( () => BarricadeHealth < health, 8f, false ) );
         Assert.Equal( health - 4f * 0.94f, BarricadeHealth, 3 );
+    }
+
+    [Fact]
+    public void AHealerWaitsItsFullAttackRateAfterEachHealWhileAlliesPassIt()
+    {
+        // Two wounded allies held behind the healer; the others pass it and are shot down, so the
+        // healer goes on and stops again.
+        Example.StartBattle();
+        Enemy healer = Spawn( "Healer", 0f, 22f );
+        var wounded = new[] { Spawn( "Melee", -1f, 24f ), Spawn( "Melee", 1f, 25f ) };
+        foreach( Enemy ally in wounded )
+        {
+            ally.ApplyDamage( 14f, true );
+            ally.Freeze();
+        }
+        var passers = new List<Enemy>();
+        for( int i = 0; i < 10; i++ )
+            passers.Add( Spawn( "Melee", 0f, 26f + 3f * i ) );
+        var heals = new List<float>();
+        float total = 2f;
+        Example.Play( () => false, 20f, false, () =>
+        {
+            foreach( Enemy ally in passers )
+                if( !ally.IsDead && ally.transform.position.z < healer.transform.position.z - 0.3f )
+                    ally.ApplyDamage( 100f );
+            float now = wounded[0].CurrentHealth + wounded[1].CurrentHealth;
+            if( now > total )
+                heals.Add( Time.time );
+            total = now;
+        } );
+        Assert.True( heals.Count >= 2, heals.Count.ToString() );
+        for( int i = 1; i < heals.Count; i++ )
+            Assert.True( heals[i] - heals[i - 1] >= 2.5f, string.Join( ", ", heals ) );
     }
 
     [Fact]

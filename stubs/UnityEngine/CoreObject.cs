@@ -612,6 +612,8 @@ namespace UnityEngine
             return StartCoroutine( (IEnumerator)m.Invoke( this, m.GetParameters().Length == 0 ? null : new[] { value } ) );
         }
 
+        public void StopCoroutine( Coroutine routine ) { routine.Stop(); }
+
         public void StopAllCoroutines()
         {
             foreach( Coroutine co in m_coroutines.ToArray() )
