@@ -27,11 +27,14 @@ public class SoundTests : EngineTest
         Assert.False( MasterAudio.IsSoundGroupPlaying( "horn" ) );
         Host.Run( 0.5f );
         Assert.True( MasterAudio.IsSoundGroupPlaying( "horn" ) );
-        Host.Run( 1.0f );
-        Assert.True( MasterAudio.IsSoundGroupPlaying( "horn" ) );
+        // Each repeat, the first too, waits the repeat delay after the previous play ends.
         Host.Run( 1.0f );
         Assert.False( MasterAudio.IsSoundGroupPlaying( "horn" ) );
-        Host.Run( 0.4f );
+        Host.Run( 0.5f );
+        Assert.True( MasterAudio.IsSoundGroupPlaying( "horn" ) );
+        Host.Run( 0.9f );
+        Assert.False( MasterAudio.IsSoundGroupPlaying( "horn" ) );
+        Host.Run( 0.5f );
         Assert.True( MasterAudio.IsSoundGroupPlaying( "horn" ) );
 
         stopper.Stop();

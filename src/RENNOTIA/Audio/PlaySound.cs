@@ -114,6 +114,11 @@ namespace RENNOTIA.Audio
             {
                 while (this.m_repeat)
                 {
+                    if (this.m_repeatDelay > 0)
+                    {
+                        yield return m_repeatDelayWait;
+                    }
+
                     switch (this.m_spawnMode)
                     {
                         case MasterAudio.SoundSpawnLocationMode.CallerLocation:
@@ -129,11 +134,6 @@ namespace RENNOTIA.Audio
                         default:
                             yield return MasterAudio.PlaySoundAndWaitUntilFinished(this.m_audioName);
                             break;
-                    }
-
-                    if (this.m_repeatDelay > 0)
-                    {
-                        yield return m_repeatDelayWait;
                     }
                 }
             }
