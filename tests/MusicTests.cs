@@ -24,11 +24,12 @@ public class MusicTests : EngineTest
     };
 
     /// <summary>The game's data; the loading screen preloads the music's clips and loads the battle scene with the composer.</summary>
-    private static MedievalBattleMusic StartMusic()
+    private static MedievalBattleMusic StartMusic( bool muted = false )
     {
         NewSaveFolder();
         StartGame();
         GameDataMain.Settings.MusicVolume = 0.8f;
+        GameDataMain.Settings.IsMusicMuted = muted;
         Host.RegisterScene( "s_loading_screen", () => Add<LoadingScreen>( new GameObject( "LoadingScreen" ) ) );
         Host.RegisterScene( "s_gameplay", () => new GameObject( "Music" ).AddComponent<MedievalBattleMusic>() );
         string[] folders = { "melody/highflute_soft", "melody/recorder_loud_A", "melody/recorder_loud_B", "melody/highrecorder_loud_A",
@@ -124,6 +125,7 @@ public class MusicTests : EngineTest
         music.SetVolume( 0.3f );
         Assert.All( s_sources, n => Assert.Equal( 0.3f, Source( music, n ).volume ) );
         Assert.NotEmpty( Record( music, 8f ) );
+        Assert.True( Host.RunUntil( () => s_sources.Any( n => Source( music, n ).isPlaying ), 4f * Measure ) );
 
         music.StopPlaying();
         Assert.Contains( s_sources, n => Source( music, n ).isPlaying );
@@ -135,6 +137,22 @@ public class MusicTests : EngineTest
         Assert.True( Source( music, SoftTambourineA ).isPlaying );
         music.StopPlayingImmediately();
         Assert.DoesNotContain( s_sources, n => Source( music, n ).isPlaying );
+    }
+
+    [Fact]
+    public void MutedMusicPlaysNothingAndOnResumeGoesOnAMeasureAtATime()
+    {
+        MedievalBattleMusic music = StartMusic( true );
+        Assert.DoesNotContain( s_sources, n => Source( music, n ).isPlaying );
+        Assert.Empty( Record( music, 20f ) );
+
+        // Unmuted, the measures go on from where the mute held them: no missed ones caught up.
+        music.ResumePlaying();
+        var cues = Record( music, 10f ).Select( s => s.time ).Distinct().ToList();
+        Assert.NotEmpty( cues );
+        Assert.True( cues[0] > 1f );
+        for( int i = 1; i < cues.Count; i++ )
+            Assert.True( cues[i] - cues[i - 1] > Measure - 0.04f );
     }
 
     [Fact]

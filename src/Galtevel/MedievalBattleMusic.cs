@@ -63,6 +63,7 @@ namespace Galtevel
         private int i = 0;
 
         private double m_time;
+        private double m_pauseTime;
 
         private bool m_triggerPeaceMusic = false;
         private bool m_triggerBattleMusic = false;
@@ -242,6 +243,7 @@ namespace Galtevel
                 return;
 
             m_paused = true;
+            m_pauseTime = AudioSettings.dspTime;
 
             m_audioSource_Mel_Highflute1A.Pause();
             m_audioSource_Mel_Highflute1B.Pause();
@@ -296,6 +298,8 @@ namespace Galtevel
 			m_audioSource_acc_shofar_B.UnPause();
 			audio_trans_crash.UnPause();
 
+			// The measure clock goes on from where the pause left it, as the sources do.
+			m_singleMeasureTime += AudioSettings.dspTime - m_pauseTime;
 			// The flag is cleared only after every source is unpaused, so Update does not schedule
 			// new measures against sources that are still paused.
 			m_paused = false;
@@ -433,8 +437,9 @@ namespace Galtevel
             RandomReset();
             // This is scheduled at m_time, which is only set once Update has run while running. It
             // is also set before m_running, so the first tambourine starts without waiting for a
-            // measure boundary.
-            audio_percs_tambourine_soft_A.PlayScheduled(m_time);
+            // measure boundary. While the music is muted (paused) it is not played.
+            if (!m_paused)
+                audio_percs_tambourine_soft_A.PlayScheduled(m_time);
             // Setting the counter to 2 means the first Update boundary increments it to 3, which
             // is the peace measure that sets the flute clips and starts the melody. This skips the
             // reshuffle at measure 1, because SetRandom and RandomReset were just called here.
