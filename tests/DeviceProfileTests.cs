@@ -56,11 +56,15 @@ public class DeviceProfileTests : EngineTest
     }
 
     [Fact]
-    public void UnlistedModelGetsTheLowestClassItsSpecsMeet()
+    public void UnlistedModelGetsTheHighestClassItsSpecsMeet()
     {
         SystemInfo.SetDevice( "Unknown Phone", 8192, 8 );
         StartFeatureSupport();
+        Assert.Equal( EDeviceType.HighEnd, FeatureSupport.CurrentDeviceType );
 
+        Host.Reset();
+        SystemInfo.SetDevice( "Unknown Phone", 2048, 4 );
+        StartFeatureSupport();
         Assert.Equal( EDeviceType.LowEnd, FeatureSupport.CurrentDeviceType );
         Assert.Equal( ShadowQuality.Disable, QualitySettings.shadows );
         Assert.Equal( 1, QualitySettings.masterTextureLimit );

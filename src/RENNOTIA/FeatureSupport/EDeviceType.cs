@@ -2,12 +2,13 @@ namespace RENNOTIA.FeatureSupport
 {
     /// <summary>
     /// Device classes as bit flags, so an inspector mask (EnumFlag) can name several. A lower value
-    /// is a lower class: FeatureSupport keeps the lowest class whose minimum specs a device meets.
+    /// is a higher class: FeatureSupport keeps the lowest value, so the highest class whose minimum
+    /// specs a device meets.
     /// </summary>
     [System.Flags]
     public enum EDeviceType
     {
-        LowEnd = 1 << 0,
-        HighEnd = 1 << 1
+        HighEnd = 1 << 0,
+        LowEnd = 1 << 1
     }
 }
