@@ -153,7 +153,8 @@ public static partial class Example
     private static void BuildMainMenu()
     {
         UIScreen menu = Screen<UIScreen>( "MainMenu" );
-        Add<RandomGuitar>( Child( menu.gameObject, "Music" ), "m_clips", new[] { Clip( "guitar_1", 30f ), Clip( "guitar_2", 30f ) } );
+        var guitar = Add<RandomGuitar>( Child( menu.gameObject, "Music" ), "m_clips", new[] { Clip( "guitar_1", 30f ), Clip( "guitar_2", 30f ) } );
+        Host.SetField( menu.GetComponent<SceneController>(), "m_objectsToActivate", new[] { guitar.gameObject } );
         GameObject play = Child( menu.gameObject, "PlayLoading" );
         Loading( play, new string[0], new[] { GameplayScene }, new[] { GameplayScene }, GameplayScene, true );
         var closeTopBar = Add<CloseScene>( play, "m_sceneName", TopBar );
@@ -300,7 +301,7 @@ public static partial class Example
             "m_delayResultsScreen", 1.5f, "m_player", ranger, "m_levelDataGenerator", generator, "m_mainCamera", gameplayCamera,
             "m_battlefieldArea", area, "m_musicComposer", music, "m_enemySpawner", enemySpawner,
             "m_projectilesManager", projectiles, "m_lootsManager", loots, "m_showGameplayLoadingScene", restart,
-            "m_onGameStarted", Event( music, "StartPlaying" ),
+            "m_onGameStarted", Event( music, "StartPlaying", music, "PlayBattleMusic" ),
             "m_onGameSuccess", Event( music, "StopPlaying", victory, "Play", showResults, "Show" ),
             "m_onGameFailed", Event( music, "StopPlaying", defeat, "Play", showResults, "Show" ),
             "m_onGameRestart", Event( manager, "OnEndProcess", restart, "Show" ),

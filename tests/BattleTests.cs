@@ -168,6 +168,25 @@ public class BattleTests : ExampleTest
     }
 
     [Fact]
+    public void TheMenuGuitarRestsInTheBattleWhoseMusicTurnsToTheBattleComposition()
+    {
+        Example.WaitForMenu();
+        AudioSource guitar = Example.Find<Galtevel.RandomGuitar>( Example.MainMenu, "Music" ).GetComponent<AudioSource>();
+        Assert.True( guitar.isPlaying );
+        Example.StartBattle();
+        AudioSource battleMelody = Host.GetField<AudioSource>( GameManager.MusicComposer, "m_audioSource_Mel_Highrecorder1A" );
+        bool guitarPlayed = false;
+        Assert.True( Example.Play( () => battleMelody.isPlaying, 30f, false, () => guitarPlayed |= guitar.isPlaying ) );
+        Assert.False( guitarPlayed );
+
+        Example.Press( Example.GameplayScene, "Pause" );
+        Example.Press( Example.PauseMenu, "Quit" );
+        Assert.True( Example.Play( () => Example.IsShown( Example.MainMenu ), 10f, false ) );
+        Host.Step();
+        Assert.True( guitar.isPlaying );
+    }
+
+    [Fact]
     public void ThePauseMenuResumesRestartsAndQuits()
     {
         Example.StartBattle();
