@@ -654,7 +654,8 @@ public class Enemy : MonoBehaviour
         // Set even when the wait ended early, so any later wait skips straight through.
         m_waitedForIdleAnimToFinish = true;
 
-        if (m_currentState == State.Dying)
+        // A hit or death during the wait has cancelled the attack.
+        if (m_currentState != State.PreparingToAttack)
         {
             yield break;
         }

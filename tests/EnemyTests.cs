@@ -47,7 +47,16 @@ public class EnemyTests : ExampleTest
         float health = BarricadeHealth;
         Assert.True( Example.Play( () => BarricadeHealth < health, 8f, false ) );
         Assert.Equal( health - 4f * 0.94f, BarricadeHealth, 3 );
+
+        // Hit while it waits to strike again, it drops that strike and waits a full attack rate.
+        Assert.True( Example.Play( () => State( weak ) == "PreparingToAttack", 8f, false ) );
+        weak.ApplyDamage( 1f );
+        bool struck = false;
+        Example.Play( () => false, 2.2f, false, () => struck |= State( weak ) == "PerformingAttack" );
+        Assert.False( struck );
     }
+
+    private static string State( Enemy enemy ) { return Host.GetField<object>( enemy, "m_currentState" ).ToString(); }
 
     [Fact]
     public void AHealerWaitsItsFullAttackRateAfterEachHealWhileAlliesPassIt()
