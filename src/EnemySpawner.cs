@@ -200,8 +200,8 @@ public class EnemySpawner : MonoBehaviour
 				m_currentSpawnTime = 0;
 
                 // A batch may overshoot the total, but SpawnEnemy lifts the total to match, so
-                // this check still ends spawning.
-                if (m_spawnedUnits >= m_totalUnitsToSpawn)
+                // this check still ends spawning, once the level's boss is out too.
+                if (m_spawnedUnits >= m_totalUnitsToSpawn && (m_levelData.Boss == null || m_spawnedBoss != null))
                     m_currentState = EState.Finished;
 			}
 		}
@@ -326,7 +326,7 @@ public class EnemySpawner : MonoBehaviour
 		// Keeps the prefab's own height so units of different sizes stand on the ground.
 		point.y = enemyTransform.position.y;
 		
-		var enemyInstance = PoolBoss.SpawnInPool(enemyTransform, point, default(Quaternion));
+		var enemyInstance = PoolBoss.SpawnInPool(enemyTransform, point, Quaternion.identity);
 		
 		var enemy = enemyInstance.GetComponent<Enemy>();
 		enemy.OnBeginProcess();

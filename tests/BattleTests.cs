@@ -168,6 +168,21 @@ public class BattleTests : ExampleTest
     }
 
     [Fact]
+    public void ABossDueOnlyWhenEveryUnitIsOutStillComes()
+    {
+        Example.StartBattle();
+        EnemySpawner spawner = GameManager.EnemySpawner;
+        Host.SetField( spawner, "m_bossSpawnedTime", 100 );
+        var level = new LevelData { SpawnTime = 1f, MaxEnemiesSpawnAtOnce = 1, MaxEnemiesOnBattlefield = 10, Boss = Example.GetEnemy( "Boss" ) };
+        var melee = new LevelEnemyData( Example.GetEnemy( "Melee" ) );
+        melee.IncrementMaxCount();
+        level.AddEnemy( melee );
+        spawner.Prepare( level );
+        Assert.True( Example.Play( () => spawner.SpawnedBoss != null, 5f, false ) );
+        Assert.Equal( 1, spawner.SpawnedUnits );
+    }
+
+    [Fact]
     public void TheMenuGuitarRestsInTheBattleWhoseMusicTurnsToTheBattleComposition()
     {
         Example.WaitForMenu();
