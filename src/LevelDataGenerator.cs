@@ -77,12 +77,14 @@ public class LevelDataGenerator : MonoBehaviour
         // can do, shouldn't be any other way around this
         if (eligibleEnemies.Count <= 0)
         {            
-            // We can allow about a 30 percent margin of error for considering a enemy eligible
+            // We can allow about a 30 percent margin of error for considering a enemy eligible,
+            // still no stronger than the strongest allowed score
             int margin = (30 * lowestUnderWeakestScore) / 100;
 
             for (int i = 0; i < enemies.Length; ++i)
             {
-                if (enemies[i].DifficultyScore >= lowestUnderWeakestScore - margin)
+                if (enemies[i].DifficultyScore >= lowestUnderWeakestScore - margin &&
+                    enemies[i].DifficultyScore <= strongestEnemyScore)
                 {
                     eligibleEnemies.Add(enemies[i]);
                 }

@@ -54,6 +54,12 @@ public class ProgressionTests : EngineTest
         Assert.Equal( 1f, level.SpawnTime );
         Assert.Equal( 43, level.MaxEnemiesOnBattlefield );
         Assert.Null( level.Boss );
+
+        // Score 5 allows difficulty 1 at most: stronger enemies are not drawn, the fallback stays in budget.
+        UnityEngine.Random.InitState( 3 );
+        LevelData low = generator.GenerateLevelData( 5, new[] { brute, EnemyPrefab( "Titan", 10 ) }, new Enemy[0], false );
+        Assert.Equal( 1, low.GetEnemiesCount() );
+        Assert.Equal( 1, low.GetEnemyData( brute ).MaxCount );
     }
     #endregion
 
