@@ -13,6 +13,7 @@ public class EnemyHealer : Enemy
         base.OnBeginProcess();
 
         m_healing   = false;
+        m_unitToHeal = null;
     }
 
     public override void ProcessUpdate(float deltaTime)

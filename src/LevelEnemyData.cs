@@ -34,7 +34,7 @@ public class LevelEnemyData
     public void IncrementCurrentCount()
     {
         // Keeps m_currentCount from going past m_maxCount.
-        if (m_currentCount > m_maxCount)
+        if (m_currentCount >= m_maxCount)
         {
             m_currentCount = m_maxCount;
             return;
