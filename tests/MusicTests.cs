@@ -79,11 +79,14 @@ public class MusicTests : EngineTest
     public void PeaceAndBattleMusicHandOverOnTheMeasureClock()
     {
         MedievalBattleMusic music = StartMusic();
+        var opening = ( Time.unscaledTime, SoftTambourineA );
         Assert.All( s_sources, n => Assert.Equal( 0.8f, Source( music, n ).volume ) );
 
+        // The opening tambourine is measure 2; the flute comes on the next measure's boundary.
         Assert.True( Source( music, SoftTambourineA ).isPlaying );
         var peace = Record( music, 12f );
         Assert.Equal( new[] { Flute, SoftTambourineB }, peace.Select( s => s.source ) );
+        AssertMeasuresApart( 1, opening, peace[0] );
         AssertMeasuresApart( 3, peace[0], peace[1] );
 
         // Battle waits for the peace loop's next exit (measure 10, the flute came at 3): the start
@@ -132,9 +135,14 @@ public class MusicTests : EngineTest
         Assert.Empty( Record( music, 6f ) );
         Assert.DoesNotContain( s_sources, n => Source( music, n ).isPlaying );
 
+        // Started again long after Start, the measures count from the new start, one at a time.
         music.StartPlaying();
+        var opening = ( Time.unscaledTime, SoftTambourineA );
         Host.Step();
         Assert.True( Source( music, SoftTambourineA ).isPlaying );
+        var again = Record( music, 3f );
+        Assert.Equal( new[] { Flute }, again.Select( s => s.source ) );
+        AssertMeasuresApart( 1, opening, again[0] );
         music.StopPlayingImmediately();
         Assert.DoesNotContain( s_sources, n => Source( music, n ).isPlaying );
     }

@@ -129,6 +129,9 @@ namespace Galtevel
                 return;
 
             m_time = AudioSettings.dspTime;
+            // Within a second of the boundary, the measure's cues are scheduled on the boundary.
+            if (m_time + 1.0 > m_singleMeasureTime)
+                m_time = m_singleMeasureTime;
 
             if (m_playingPeaceComposition)
             {
@@ -440,10 +443,14 @@ namespace Galtevel
             // measure boundary. While the music is muted (paused) it is not played.
             if (!m_paused)
                 audio_percs_tambourine_soft_A.PlayScheduled(m_time);
-            // Setting the counter to 2 means the first Update boundary increments it to 3, which
-            // is the peace measure that sets the flute clips and starts the melody. This skips the
-            // reshuffle at measure 1, because SetRandom and RandomReset were just called here.
-            i = 2;
+            // The opening tambourine stands for measure 2, so the first Update boundary plays
+            // measure 3, the peace measure that sets the flute clips and starts the melody. This
+            // skips the reshuffle at measure 1, because SetRandom and RandomReset were just called
+            // here.
+            i = 3;
+            // The measure clock starts from now, or from the pause that holds it, so a start long
+            // after Start does not catch up on the measures in between.
+            m_singleMeasureTime = (m_paused ? m_pauseTime : AudioSettings.dspTime) + 60.0 / BPM * BEATS_PER_MEASURE;
             m_running = true;
         }
 
