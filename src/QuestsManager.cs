@@ -533,6 +533,13 @@ public class QuestsManager : MonoBehaviour
             QuestDef questDef = m_progressiveQuests[i];
             QuestData questData = m_questsData.GetProgressiveQuest(questDef.ID);
 
+            // Kept before the skip below, as quest5 and quest9 read these rewards whatever the
+            // state of quest4 and quest8.
+            if (questDef.ID == "progressive_quest4")
+                pq4 = questDef;
+            else if (questDef.ID == "progressive_quest8")
+                pq8 = questDef;
+
             // Quests already completed or claimed are skipped, and so cannot trigger the breaks
             // below.
             if (questData == null || questData.IsCompleted() || questData.IsRewardClaimed())
@@ -587,8 +594,6 @@ public class QuestsManager : MonoBehaviour
             {
                 if (initialPlayerLevel > 2)
                     SetQuestCompletedForExistingPlayer(questData);
-                
-                pq4 = questDef;
             }else if (questDef.ID == "progressive_quest5")
             {
                 if (initialPlayerLevel > 2)
@@ -625,8 +630,6 @@ public class QuestsManager : MonoBehaviour
                 {
                     SetQuestCompletedForExistingPlayer(questData);
                 }
-                
-                pq8 = questDef;
             }else if (questDef.ID == "progressive_quest9")
             {
                 if (initialPlayerLevel > 3)

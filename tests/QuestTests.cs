@@ -148,11 +148,13 @@ public class QuestTests : EngineTest
     [InlineData( 3, 70, 9 )]
     public void OldSaveCloseToTheNextLevelHasItsXPQuestDone( int level, int experience, int quest )
     {
-        // Level 2 needs 93 XP (43 left < 30 + 15), level 3 needs 148 (78 left < 50 + 30).
+        // Level 2 needs 93 XP (43 left < 30 + 15), level 3 needs 148 (78 left < 50 + 30). The quest
+        // before it, whose reward that reads, is already claimed.
         string save = NewSaveFolder();
         WriteSave( save, new Dictionary<string, string>
         {
             { "GameDataMain.GameDataVersion", "3" },
+            { "GameDataPlayerRanger.Quest.progressive_quest" + ( quest - 1 ) + ".State", "ClaimedReward" },
             { "GameDataPlayerRanger.PlayerLevel", level.ToString() },
             { "GameDataPlayerRanger.PlayerExperience", experience.ToString() },
             { "GameDataPlayerRanger.CurrentDayToSurvive", "5" },
