@@ -285,6 +285,10 @@ public class QuestsManager : MonoBehaviour
         int playerLevel = m_playerData.PlayerLevel;
         for (int i = 0; i < m_progressiveQuestsToUnlock.Count; i++)
         {
+            // The check comes before each entry, so nothing is added once the slots are full.
+            if (m_activeProgressiveQuests.Count >= m_maxActiveQuests)
+                break;
+
             QuestDef questDef = m_progressiveQuestsToUnlock[i];
 
             QuestData questData = m_questsData.GetProgressiveQuest(questDef.ID);
@@ -333,11 +337,6 @@ public class QuestsManager : MonoBehaviour
                     questData.SetQuestActive();
                 }
             }
-
-            // The check comes after each entry, so an entry that fills the last slot ends the
-            // loop.
-            if (m_activeProgressiveQuests.Count >= m_maxActiveQuests)
-                break;
         }
 
         if (Debug.IsDebugBuild())
