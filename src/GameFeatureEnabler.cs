@@ -39,14 +39,14 @@ public class GameFeatureEnabler : MonoBehaviour
         Refresh();
     }
 
-    private void OnEnable()
+    private void Awake()
     {
-        // The listener is added on enable and removed on disable. A hidden object therefore does
-        // not receive level-ups, so it does not re-show itself.
+        // The listener stays from Awake to OnDestroy, so a hidden object still receives level-ups
+        // and re-shows itself.
         MessageDispatcher.AddListener("PlayerLevelUP", OnPlayerLevelUp, true);
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         MessageDispatcher.RemoveListener("PlayerLevelUP", OnPlayerLevelUp, true);
     }

@@ -285,6 +285,7 @@ public class InterfaceTests : EngineTest
         Assert.False( buy.interactable );
 
         player.AddExperience( 44 );
+        Assert.True( shop.activeSelf );
         Assert.Equal( Color.white, spellsIcon.color );
         Assert.False( spellsLock.activeSelf || locked.gameObject.activeSelf );
         Assert.True( buy.interactable );
