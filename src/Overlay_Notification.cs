@@ -70,9 +70,10 @@ public class Overlay_Notification : UIScreen
         }
 
         m_timeElapsed = 0.0f;
+        m_closing = false;
 
         // If there is no title or description, the panel is hidden and the dialog only plays its
-        // sound. In that branch m_closing is not reset.
+        // sound.
         if (s_title == null || s_description == null)
         {
             m_panel.SetActive(false);
@@ -93,7 +94,6 @@ public class Overlay_Notification : UIScreen
         {
             m_image.gameObject.SetActive(false);
         }
-        m_closing = false;
     }
 
     public override void OnHideComplete()

@@ -343,6 +343,14 @@ public class InterfaceTests : EngineTest
         Manager.ShowScene( "s_notification_overlay" );
         Host.Step();
         Assert.True( MasterAudio.IsSoundGroupPlaying( "notification" ) );
+
+        // One with no text only sounds, and hides in its time too.
+        Host.Run( 2.1f );
+        Manager.ShowScene( "s_notification_overlay" );
+        Host.Step();
+        Assert.False( Host.GetField<GameObject>( overlay, "m_panel" ).activeSelf );
+        Host.Run( 2.1f );
+        Assert.False( overlay.IsShown );
     }
     #endregion
 }
