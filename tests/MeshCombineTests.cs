@@ -76,11 +76,13 @@ public class MeshCombineTests : EngineTest
         var stone = new Material( (Shader)null );
         var house = new GameObject( "House" );
         MeshFilter roof = Part( "Roof", house.transform, Vector3.up, stone );
+        MeshFilter shed = Part( "Shed", null, Vector3.zero, stone );
+        shed.gameObject.SetActive( false ); // inactive ones are combined too, as set by default
         var root = new GameObject( "Combined" );
-        Add<CombineObjects>( root, "m_objectsToCombine", new[] { house, roof.gameObject } );
+        Add<CombineObjects>( root, "m_objectsToCombine", new[] { house, roof.gameObject, shed.gameObject } );
 
         Host.Step();
 
-        Assert.Equal( 3, root.GetComponent<MeshFilter>().sharedMesh.vertexCount );
+        Assert.Equal( 6, root.GetComponent<MeshFilter>().sharedMesh.vertexCount );
     }
 }

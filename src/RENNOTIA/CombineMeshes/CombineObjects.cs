@@ -25,7 +25,7 @@ namespace RENNOTIA.CombineMeshes
                     continue;
                 }
 
-                MeshFilter[] filters = m_objectsToCombine[i].GetComponentsInChildren<MeshFilter>();
+                MeshFilter[] filters = m_objectsToCombine[i].GetComponentsInChildren<MeshFilter>(m_combineInactiveObjects);
 
                 for (int j = 0; j < filters.Length; j++)
                 {
