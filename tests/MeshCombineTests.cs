@@ -33,6 +33,7 @@ public class MeshCombineTests : EngineTest
         root.transform.position = new Vector3( 10f, 0f, 0f );
         MeshFilter a = Part( "A", root.transform, new Vector3( 0f, 0f, 1f ), stone );
         MeshFilter b = Part( "B", root.transform, new Vector3( 0f, 0f, 2f ), stone );
+        b.GetComponent<Renderer>().sharedMaterials = new[] { stone, null }; // an empty slot draws nothing
         var onFinished = new UnityEngine.Events.UnityEvent();
         bool done = false;
         onFinished.AddListener( () => done = true );

@@ -77,6 +77,12 @@ namespace RENNOTIA.CombineMeshes
                         // submeshes use indices 0, 1, 1.
                         instance.subMeshIndex = System.Math.Min(n, instance.mesh.subMeshCount - 1);
 
+                        // An empty material slot has nothing to draw its submesh with.
+                        if (materials[n] == null)
+                        {
+                            continue;
+                        }
+
                         // Simulate dictionary with more than one Mesh value using the hash table.
                         System.Collections.ArrayList objects = (System.Collections.ArrayList)combines[materials[n]];
                         if (objects != null)
