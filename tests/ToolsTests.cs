@@ -28,14 +28,14 @@ public class ToolsTests : EngineTest
     }
 
     [Fact]
-    public void DebugObjectEnablerRemovesItsObjectOnlyWhenItListsObjects()
+    public void DebugObjectEnablerRemovesTheObjectsItListsOutsideADebugBuild()
     {
-        var listing = New<DebugObjectEnabler>( "Cheats", "m_objects", new[] { new GameObject( "Panel" ) } ).gameObject;
-        var empty = New<DebugObjectEnabler>( "Empty", "m_objects", new GameObject[0] ).gameObject;
+        var panel = new GameObject( "Panel" );
+        var enabler = New<DebugObjectEnabler>( "Cheats", "m_objects", new[] { panel } ).gameObject;
         Host.Step();
 
-        Assert.True( listing == null );
-        Assert.True( empty != null );
+        Assert.True( panel == null );
+        Assert.True( enabler != null );
     }
 
     [Fact]

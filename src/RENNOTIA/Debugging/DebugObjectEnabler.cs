@@ -8,10 +8,17 @@ namespace RENNOTIA.Debugging
         
         private void Awake()
         {
-            // Destroys this GameObject when m_objects has any entry. An empty array keeps it.
+            // The listed objects are enabled in a debug build and removed from any other.
             for (int i = 0; i < this.m_objects.Length; i++)
             {
-                Destroy(this.gameObject);
+                if (Debug.IsDebugBuild())
+                {
+                    this.m_objects[i].SetActive(true);
+                }
+                else
+                {
+                    Destroy(this.m_objects[i]);
+                }
             }
         }
     }
