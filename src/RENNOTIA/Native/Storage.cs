@@ -16,8 +16,10 @@ namespace RENNOTIA.Native
             {
                 using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
-                    AndroidJavaObject filesDir = activity.Call<AndroidJavaObject>("getFilesDir");
-                    dataPath = filesDir.Call<string>("getCanonicalPath");
+                    using (AndroidJavaObject filesDir = activity.Call<AndroidJavaObject>("getFilesDir"))
+                    {
+                        dataPath = filesDir.Call<string>("getCanonicalPath");
+                    }
                 }
             }
 #endif
@@ -38,8 +40,10 @@ namespace RENNOTIA.Native
                 {
                     using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
                     {
-                        AndroidJavaObject filesDir = activity.Call<AndroidJavaObject>("getExternalFilesDir", (string) null);
-                        externalPath = filesDir.Call<string>("getAbsolutePath");
+                        using (AndroidJavaObject filesDir = activity.Call<AndroidJavaObject>("getExternalFilesDir", (string) null))
+                        {
+                            externalPath = filesDir.Call<string>("getAbsolutePath");
+                        }
                     }
                 }
             }
