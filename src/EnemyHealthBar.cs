@@ -124,7 +124,7 @@ public class EnemyHealthBar : MonoBehaviour
 
     private void RepositionHealthBar()
     {
-        Vector2 normalizedPosition = (Vector2) m_mainCamera.WorldToViewportPoint(m_enemyTransform.position);
+        Vector2 normalizedPosition = m_mainCamera.WorldToViewportPoint(m_enemyTransform.position);
 
         // Turns the viewport 0..1 point into canvas coordinates centred on the canvas; for
         // example, x = 0.75 on an 800-wide canvas gives 200.

@@ -279,7 +279,7 @@ public class EnemySpawner : MonoBehaviour
         {
             SpawnEnemy();
             // Example: a batch of 4 rolls ChooseEnemy with low ends 0, 0.25, 0.5 and 0.75.
-            m_chooseEnemyPercentageModifier += (1.0f / (float)enemiesToSpawn);
+            m_chooseEnemyPercentageModifier += (1.0f / enemiesToSpawn);
             if (m_enemyManager.GetEnemiesCount() > m_maxEnemiesOnBattlefield)
             {
                 break;

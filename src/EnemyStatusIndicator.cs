@@ -69,7 +69,7 @@ public class EnemyStatusIndicator : MonoBehaviour
 
     private void RepositionIndicator()
     {
-        Vector2 normalizedPosition = (Vector2) m_mainCamera.WorldToViewportPoint(m_enemyTransform.position);
+        Vector2 normalizedPosition = m_mainCamera.WorldToViewportPoint(m_enemyTransform.position);
 
         Vector2 localPosition = new Vector2(normalizedPosition.x * m_targetCanvas.sizeDelta.x - m_targetCanvas.sizeDelta.x * 0.5f,
                                             normalizedPosition.y * m_targetCanvas.sizeDelta.y - m_targetCanvas.sizeDelta.y * 0.5f);

@@ -435,9 +435,7 @@ public class GameDataPlayer
         for (int i = 1; i <= m_levelExperiences.Length; i++)
         {
             xpTotal += (int)Mathf.Floor(i + 160 * Mathf.Pow(2, i / 7.0f));
-            // xpTotal / 4 is integer division, so the result is already truncated before Floor is
-            // applied.
-            xpLevel = (int)Mathf.Floor(xpTotal / 4);
+            xpLevel = xpTotal / 4;
 
             RENNOTIA.Debugging.Debug.Log("Level " + i + " - " + xpLevel + " xp");
             m_levelExperiences[i - 1] = xpLevel;

@@ -67,7 +67,7 @@ public class QuestData
     public virtual float GetProgress()
     {
         // With a target of 0 this divides by zero in float, so the base class returns NaN (0/0).
-        return ((float)GetCurrentValue()) / ((float)GetTargetValue());
+        return (float)GetCurrentValue() / GetTargetValue();
     }
 
     public void UnlockQuest()
