@@ -113,7 +113,6 @@ public class Dialog_LevelUp : UIScreen
 
     public void OnPlayerLevelAnimationStart()
     {
-        int playerLevel = m_playerData.PlayerLevel;
-        m_playerLevel.text = playerLevel.ToString();
+        m_playerLevel.text = m_playerData.PlayerLevel.ToString();
     }
 }

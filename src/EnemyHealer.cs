@@ -153,7 +153,7 @@ public class EnemyHealer : Enemy
     {
         if (m_unitToHeal != null && m_unitToHeal.IsDead == false && m_unitToHeal.IsFullHealth == false)
         {
-            Transform pfx = PoolBoss.Spawn(m_healingPFX.transform, m_unitToHeal.CachedTransform.position, new Quaternion(), m_unitToHeal.CachedTransform);
+            PoolBoss.Spawn(m_healingPFX.transform, m_unitToHeal.CachedTransform.position, new Quaternion(), m_unitToHeal.CachedTransform);
 
             m_unitToHeal.RegenerateHealth(m_healingPower);
         }

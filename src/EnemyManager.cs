@@ -53,8 +53,7 @@ public class EnemyManager
         m_boss = boss;
 
         // Boss health goes up by 2 per day in CurrentDayToSurvive.
-        long bossHealthBoost = GameDataMain.PlayerData.CurrentDayToSurvive;
-        m_boss.Health += bossHealthBoost * 2L;
+        m_boss.Health += GameDataMain.PlayerData.CurrentDayToSurvive * 2L;
     }
 
     public List<Enemy> GetEnemies()

@@ -363,11 +363,10 @@ public class EnemySpawner : MonoBehaviour
         // Rolls 0-100 from the modifier upward: 40 and above picks easy, 5 to 40 medium, below 5
         // hard, each falling back to the other tiers in a fixed order and returning null only when
         // all three are empty.
-        float percentageModifier = m_chooseEnemyPercentageModifier;
 
         // With modifier 0.5 the roll is at least 50, so only the easy tier or its fallbacks can be
         // chosen.
-        float percentage = UnityEngine.Random.Range(percentageModifier, 1.0f) * 100;
+        float percentage = UnityEngine.Random.Range(m_chooseEnemyPercentageModifier, 1.0f) * 100;
 
         if (percentage >= 40)
         {

@@ -225,8 +225,7 @@ namespace RENNOTIA.SceneManager
                 return null;
 
             UnityEngine.Object[] obj;
-            bool success = m_loadedResources.TryGetValue( resourceID, out obj );
-            if( success )
+            if( m_loadedResources.TryGetValue( resourceID, out obj ) )
                 return obj;
             
             return null;
