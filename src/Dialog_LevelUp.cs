@@ -79,8 +79,8 @@ public class Dialog_LevelUp : UIScreen
         // the animation starts.
         m_playerLevel.text = (currentPlayerLevel - 1).ToString();
 
-        // 99 is the level cap, so there is no next reward grid from level 99 onward.
-        if (currentPlayerLevel + 1 > 99)
+        // There is no next reward grid from the level cap onward.
+        if (currentPlayerLevel + 1 > GameDataPlayer.MAX_PLAYER_LEVEL)
         {
             m_nextRewardsGrid.gameObject.SetActive(false);
             m_title.text = "MAX LEVEL!";

@@ -151,7 +151,7 @@ public class QuestsManager : MonoBehaviour
         }
 
         // Check for People upgrading through the game from game data version < 4, then we need to update the quest state according to the player's progress in the game.
-        if (GameDataMain.GameDataVersion < 4)
+        if (GameDataMain.GameDataVersion < GameDataMain.CURRENT_GAME_DATA_VERSION)
         {
             // This will update all the quest state properly
             MigrateExistingUser();
