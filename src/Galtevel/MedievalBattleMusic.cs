@@ -60,7 +60,7 @@ namespace Galtevel
         private bool m_paused = false;
 
         private double m_singleMeasureTime;
-        private int i = 0;
+        private int m_measure = 0;
 
         private double m_time;
         private double m_pauseTime;
@@ -106,7 +106,7 @@ namespace Galtevel
             CreateAudioSource();
 			FixeAudioInitialisation();
 
-            i = 0;
+            m_measure = 0;
             // The first boundary is placed two seconds ahead on the DSP clock, so loading and
             // source creation finish before anything is scheduled.
             m_singleMeasureTime = AudioSettings.dspTime + 2f;
@@ -176,7 +176,7 @@ namespace Galtevel
                 // The counter is the position within the current composition, counted in measures.
                 // The composition methods reset it to 0 at loop points and transitions, so it is
                 // not a global measure count.
-                i++;
+                m_measure++;
                 // One measure at 140 BPM in 4/4 is 60 / 140 * 4 ≈ 1.714 seconds of DSP time. The
                 // step is added to the previous target rather than to the current time, so
                 // rounding and frame jitter never accumulate into drift.
@@ -447,7 +447,7 @@ namespace Galtevel
             // measure 3, the peace measure that sets the flute clips and starts the melody. This
             // skips the reshuffle at measure 1, because SetRandom and RandomReset were just called
             // here.
-            i = 3;
+            m_measure = 3;
             // The measure clock starts from now, or from the pause that holds it, so a start long
             // after Start does not catch up on the measures in between.
             m_singleMeasureTime = (m_paused ? m_pauseTime : AudioSettings.dspTime) + 60.0 / BPM * BEATS_PER_MEASURE;
@@ -539,18 +539,18 @@ namespace Galtevel
         /// </summary>
         private void PlayPeaceComposition()
         {
-            if (i == 1)
+            if (m_measure == 1)
             {
                 SetRandom();
                 RandomReset();
             }
 
-            else if (i == 2)
+            else if (m_measure == 2)
             {
                 audio_percs_tambourine_soft_A.PlayScheduled(m_time);
             }
 
-            else if (i == 3 )
+            else if (m_measure == 3 )
             {
                 m_audioSource_Mel_Highflute1A.clip = AudioArray_mel_soft_highflute[m_melody_soft_high_flute] as AudioClip;
                 m_audioSource_Mel_Highflute1B.clip = AudioArray_mel_soft_highflute[m_melody_soft_high_flute] as AudioClip;
@@ -560,54 +560,54 @@ namespace Galtevel
                 audio_percs_end.clip = AudioArray_trans_lion_end[percs_end] as AudioClip;
                 audio_percs_start.clip = AudioArray_trans_lion_start[percs_start] as AudioClip;
             }
-            else if (i == 6 && m_playingPeaceComposition && !Battle_start_transition)
+            else if (m_measure == 6 && m_playingPeaceComposition && !Battle_start_transition)
             {
                 audio_percs_tambourine_soft_B.PlayScheduled(m_time);
             }
-            else if (i == 10 && Battle_start_transition)
+            else if (m_measure == 10 && Battle_start_transition)
             {
                 {
                     m_playingPeaceComposition = false;
-                    i = 0;
+                    m_measure = 0;
                 }
             }
-            else if (i == 10 && m_playingPeaceComposition && !Battle_start_transition)
+            else if (m_measure == 10 && m_playingPeaceComposition && !Battle_start_transition)
             {
                 audio_percs_tambourine_soft_A.PlayScheduled(m_time);
             }
-            else if (i == 11)
+            else if (m_measure == 11)
             {
                 m_audioSource_Mel_Highflute1B.PlayScheduled(m_time);
                 audio_percs_soft_A.PlayScheduled(m_time);
             }
-            else if (i == 14)
+            else if (m_measure == 14)
             {
                 audio_percs_tambourine_soft_B.PlayScheduled(m_time);
             }
-            else if (i == 15)
+            else if (m_measure == 15)
             {
                 audio_percs_soft_B.PlayScheduled(m_time);
             }
-            else if (i == 18 && Battle_start_transition)
+            else if (m_measure == 18 && Battle_start_transition)
             {
                 {
                     m_playingPeaceComposition = false;
-                    i = 0;
+                    m_measure = 0;
                 }
             }
-            else if (i == 18 && m_playingPeaceComposition && !Battle_start_transition)
+            else if (m_measure == 18 && m_playingPeaceComposition && !Battle_start_transition)
             {
                 audio_percs_tambourine_soft_A.PlayScheduled(m_time);
             }
-            else if (i == 19)
+            else if (m_measure == 19)
             {
                 audio_percs_soft_A.PlayScheduled(m_time);
             }
-            else if (i == 22)
+            else if (m_measure == 22)
             {
                 audio_percs_tambourine_soft_B.PlayScheduled(m_time);
             }
-            else if (i == 23)
+            else if (m_measure == 23)
             {
                 audio_percs_soft_B.PlayScheduled(m_time);
                 // A new flute clip is drawn here, before measure 27 replays Highflute1A, so each
@@ -616,58 +616,58 @@ namespace Galtevel
                 m_audioSource_Mel_Highflute1A.clip = AudioArray_mel_soft_highflute[m_melody_soft_high_flute] as AudioClip;
                 m_audioSource_Mel_Highflute1B.clip = AudioArray_mel_soft_highflute[m_melody_soft_high_flute] as AudioClip;
             }
-            else if (i == 26)
+            else if (m_measure == 26)
             {
                 if (Battle_start_transition)
                 {
                     {
                         m_playingPeaceComposition = false;
-                        i = 0;
+                        m_measure = 0;
                     }
                 }
             }
-            else if (i == 27)
+            else if (m_measure == 27)
             {
                 audio_percs_soft_A.PlayScheduled(m_time);
                 m_audioSource_Mel_Highflute1A.PlayScheduled(m_time);
             }
-            else if (i == 30 && Battle_start_transition)
+            else if (m_measure == 30 && Battle_start_transition)
             {
                 {
                     m_playingPeaceComposition = false;
-                    i = 0;
+                    m_measure = 0;
                 }
             }
-            else if (i == 31)
+            else if (m_measure == 31)
             {
                 audio_percs_soft_B.PlayScheduled(m_time);
             }
-            else if (i == 34)
+            else if (m_measure == 34)
             {
                 if (Battle_start_transition)
                 {
                     {
                         m_playingPeaceComposition = false;
-                        i = 0;
+                        m_measure = 0;
                     }
                 }
             }
-            else if (i == 35)
+            else if (m_measure == 35)
             {
                 audio_percs_soft_A.PlayScheduled(m_time);
                 m_audioSource_Mel_Highflute1B.PlayScheduled(m_time);
             }
-            else if (i == 39)
+            else if (m_measure == 39)
             {
                 audio_percs_soft_B.PlayScheduled(m_time);
             }
-            else if (i == 42)
+            else if (m_measure == 42)
             {
                 if (Battle_start_transition)
                 {
                     {
                         m_playingPeaceComposition = false;
-                        i = 0;
+                        m_measure = 0;
                     }
                 }
                 else
@@ -675,36 +675,36 @@ namespace Galtevel
                     audio_percs_tambourine_soft_A.PlayScheduled(m_time);
                 }
             }
-            else if (i == 43)
+            else if (m_measure == 43)
             {
                 audio_percs_soft_A.PlayScheduled(m_time);
                 m_audioSource_acc_shofar_A.clip = m_audioClipsAcc[acc] as AudioClip;
                 m_audioSource_acc_shofar_B.clip = m_audioClipsAcc[acc] as AudioClip;
                 m_audioSource_acc_shofar_A.PlayScheduled(m_time);
             }
-            else if (i == 46)
+            else if (m_measure == 46)
             {
                 audio_percs_tambourine_soft_B.PlayScheduled(m_time);
             }
-            else if (i == 47)
+            else if (m_measure == 47)
             {
                 audio_percs_soft_B.PlayScheduled(m_time);
             }
-            else if (i == 50)
+            else if (m_measure == 50)
             {
                 if (Battle_start_transition)
                 {
                     {
                         m_playingPeaceComposition = false;
-                        i = 0;
+                        m_measure = 0;
                     }
                 }
             }
-            else if (i == 51)
+            else if (m_measure == 51)
             {
                 // Measure 51 jumps straight to 0. Update then increments the counter to 1 in the
                 // same call, so measure 1 reshuffles clips on the next pass through the loop.
-                i = 0;
+                m_measure = 0;
             }
             
 
@@ -717,12 +717,12 @@ namespace Galtevel
         /// </summary>
         private void PlayBattleComposition()
         {
-            if (i == 1)
+            if (m_measure == 1)
             {
                 SetRandom();
                 RandomReset();
             }
-            else if (i == 2)
+            else if (m_measure == 2)
             {
                 audio_percs_end.clip = AudioArray_trans_lion_end[percs_end] as AudioClip;
                 audio_percs_start.clip = AudioArray_trans_lion_start[percs_start] as AudioClip;
@@ -745,203 +745,203 @@ namespace Galtevel
                 audio_percs_end.clip = AudioArray_trans_lion_end[percs_end] as AudioClip;
                 audio_percs_start.clip = AudioArray_trans_lion_start[percs_start] as AudioClip;
             }
-            else if (!Battle_end_transition && i == 8)
+            else if (!Battle_end_transition && m_measure == 8)
             {
                 audio_percs_start.PlayScheduled(m_time);
             }
-            else if (Battle_end_transition && i == 9)
+            else if (Battle_end_transition && m_measure == 9)
             {
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (i == 10)
+            else if (m_measure == 10)
             {
                 m_audioSource_Mel_Highrecorder1A.PlayScheduled(m_time);
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
             }
-            else if (i == 14)
+            else if (m_measure == 14)
             {
                 audio_percs_loud_B.PlayScheduled(m_time);
 
                 audio_percs_end.clip = AudioArray_trans_lion_end[percs_end] as AudioClip;
                 audio_percs_start.clip = AudioArray_trans_lion_start[percs_start] as AudioClip;
             }
-            else if (Battle_end_transition && i == 17)
+            else if (Battle_end_transition && m_measure == 17)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (!Battle_end_transition && i == 17)
+            else if (!Battle_end_transition && m_measure == 17)
             {
                 audio_percs_tambourine_loud_A.PlayScheduled(m_time);
             }
-            else if (i == 18)
+            else if (m_measure == 18)
             {
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
                 m_audioSource_acc_shofar_A.PlayScheduled(m_time);
             }
-            else if (i == 21)
+            else if (m_measure == 21)
             {
                 audio_percs_tambourine_loud_B.PlayScheduled(m_time);
             }
-            else if (i == 22)
+            else if (m_measure == 22)
             {
                 audio_percs_loud_B.PlayScheduled(m_time);
             }
-            else if (Battle_end_transition && i == 25)
+            else if (Battle_end_transition && m_measure == 25)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (!Battle_end_transition && i == 25)
+            else if (!Battle_end_transition && m_measure == 25)
             {
                 audio_percs_tambourine_loud_A.PlayScheduled(m_time);
             }
-            else if (i == 26)
+            else if (m_measure == 26)
             {
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
                 audio_trans_crash.PlayScheduled(m_time);
             }
-            else if (i == 29)
+            else if (m_measure == 29)
             {
                 audio_percs_tambourine_loud_B.PlayScheduled(m_time);
             }
-            else if (i == 30)
+            else if (m_measure == 30)
             {
                 audio_percs_loud_B.PlayScheduled(m_time);
                 audio_trans_crash.PlayScheduled(m_time);
             }
-            else if (Battle_end_transition && i == 33)
+            else if (Battle_end_transition && m_measure == 33)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (i == 34)
+            else if (m_measure == 34)
             {
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
                 m_audioSource_Mel_Highrecorder1A.PlayScheduled(m_time);
             }
-            else if (i == 38)
+            else if (m_measure == 38)
             {
                 audio_percs_loud_B.PlayScheduled(m_time);
             }
-            else if (Battle_end_transition && i == 41)
+            else if (Battle_end_transition && m_measure == 41)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (i == 42)
+            else if (m_measure == 42)
             {
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
                 m_audioSource_Mel_Highrecorder1B.PlayScheduled(m_time);
             }
-            else if (i == 46)
+            else if (m_measure == 46)
             {
                 audio_percs_loud_B.PlayScheduled(m_time);
             }
-            else if (Battle_end_transition && i == 49)
+            else if (Battle_end_transition && m_measure == 49)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (!Battle_end_transition && i == 49)
+            else if (!Battle_end_transition && m_measure == 49)
             {
                 audio_percs_tambourine_loud_A.PlayScheduled(m_time);
                 m_audioSource_Mel_Recorder1A.PlayScheduled(m_time);
             }
-            else if (i == 50)
+            else if (m_measure == 50)
             {
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
                 m_audioSource_Mel_Highrecorder1A.PlayScheduled(m_time);
 
                 audio_trans_crash.PlayScheduled(m_time);
             }
-            else if (i == 53)
+            else if (m_measure == 53)
             {
                 audio_percs_tambourine_loud_B.PlayScheduled(m_time);
             }
-            else if (i == 54)
+            else if (m_measure == 54)
             {
                 audio_percs_loud_B.PlayScheduled(m_time);
             }
-            else if (Battle_end_transition && i == 57)
+            else if (Battle_end_transition && m_measure == 57)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (!Battle_end_transition && i == 57)
+            else if (!Battle_end_transition && m_measure == 57)
             {
                 audio_percs_tambourine_loud_A.PlayScheduled(m_time);
                 m_audioSource_Mel_Recorder1B.PlayScheduled(m_time);
             }
-            else if (i == 58)
+            else if (m_measure == 58)
             {
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
                 m_audioSource_Mel_Highrecorder1B.PlayScheduled(m_time);
             }
-            else if (i == 61)
+            else if (m_measure == 61)
             {
                 audio_percs_tambourine_loud_B.PlayScheduled(m_time);
             }
-            else if (i == 62)
+            else if (m_measure == 62)
             {
                 audio_percs_loud_B.PlayScheduled(m_time);
             }
-            else if (Battle_end_transition && i == 65)
+            else if (Battle_end_transition && m_measure == 65)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (!Battle_end_transition && i == 65)
+            else if (!Battle_end_transition && m_measure == 65)
             {
                 audio_percs_tambourine_loud_A.PlayScheduled(m_time);
                 audio_percs_end.PlayScheduled(m_time);
             }
-            else if (i == 66)
+            else if (m_measure == 66)
             {
                 m_audioSource_acc_shofar_A.PlayScheduled(m_time);
             }
-            else if (i == 69)
+            else if (m_measure == 69)
             {
                 audio_percs_tambourine_loud_B.PlayScheduled(m_time);
             }
-            else if (!Battle_end_transition && i == 72)
+            else if (!Battle_end_transition && m_measure == 72)
             {
                 audio_percs_start.PlayScheduled(m_time);
                 
             }
-            else if (Battle_end_transition && i == 73)
+            else if (Battle_end_transition && m_measure == 73)
             {
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (!Battle_end_transition && i == 73)
+            else if (!Battle_end_transition && m_measure == 73)
             {
                 m_audioSource_Mel_Recorder1A.PlayScheduled(m_time);
             }
-            else if (i == 74)
+            else if (m_measure == 74)
             {
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
                 m_audioSource_acc_shofar_B.PlayScheduled(m_time);
                 m_audioSource_Mel_Highrecorder1A.PlayScheduled(m_time);
             }
-            else if (i == 78)
+            else if (m_measure == 78)
             {
                 audio_percs_loud_B.PlayScheduled(m_time);
                 
             }
-            else if (Battle_end_transition && i == 81)
+            else if (Battle_end_transition && m_measure == 81)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (!Battle_end_transition && i == 81)
+            else if (!Battle_end_transition && m_measure == 81)
             {
                 m_audioSource_Mel_Recorder1B.PlayScheduled(m_time);
             }
-            else if (i == 82)
+            else if (m_measure == 82)
             {
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
             }
-            else if (i == 86)
+            else if (m_measure == 86)
             {
                 // The recorder A source is given a clip from the B array here, so the phrase at
                 // measure 89 differs from the one at 49 and 73. After this the A source keeps the
@@ -949,33 +949,33 @@ namespace Galtevel
                 m_audioSource_Mel_Recorder1A.clip = AudioArray_mel_loud_recorder_B[m_melody_loud_recorder_B] as AudioClip;
                 audio_percs_loud_B.PlayScheduled(m_time);
             }
-            else if (Battle_end_transition && i == 89)
+            else if (Battle_end_transition && m_measure == 89)
             {
                 audio_percs_end.PlayScheduled(m_time);
-                m_playingBattleComposition = false; i = 0;
+                m_playingBattleComposition = false; m_measure = 0;
             }
-            else if (!Battle_end_transition && i == 89)
+            else if (!Battle_end_transition && m_measure == 89)
             {
                 m_audioSource_Mel_Recorder1A.PlayScheduled(m_time);
                 audio_percs_tambourine_loud_A.PlayScheduled(m_time);
                 audio_percs_end.PlayScheduled(m_time);
             }
-            else if (i == 90)
+            else if (m_measure == 90)
             {
                 audio_trans_crash.PlayScheduled(m_time);
             }
-            else if (i == 93)
+            else if (m_measure == 93)
             {
                 audio_percs_tambourine_loud_B.PlayScheduled(m_time);
             }
-            else if(i == 99)
+            else if(m_measure == 99)
             {
                 // The counter resets to 0 here, unlike the peace loop, which resets at 1. Update
                 // increments it to 1 right after, so the next pass still runs the measure-1
                 // reshuffle as well.
                 SetRandom();
                 RandomReset();
-                i = 0;
+                m_measure = 0;
             }
         }
         /// <summary>
@@ -986,13 +986,13 @@ namespace Galtevel
         /// </summary>
         private void PlayEndBattleComposition()
         {
-			if (i ==1)
+			if (m_measure ==1)
             {
                 RandomReset();
                 Battle_end_transition = false;
                 Battle_start_transition = false;
                 m_playingPeaceComposition = true;
-                i = 0;
+                m_measure = 0;
             }
         }
         /// <summary>
@@ -1002,7 +1002,7 @@ namespace Galtevel
         /// </summary>
         private void PlayStartBattleComposition()
         {
-            if(i == 0)
+            if(m_measure == 0)
             {
                 RandomReset();
                 audio_percs_start.PlayScheduled(m_time);
@@ -1011,7 +1011,7 @@ namespace Galtevel
             // Update advances to 11. The battle loop's own set-up at measure 2 and its early exits
             // are therefore skipped, and the melody and loud percussion started here stand in for
             // measure 10.
-            if (i == 2)
+            if (m_measure == 2)
             {
                 Battle_end_transition = false;
                 Battle_start_transition = false;
@@ -1025,7 +1025,7 @@ namespace Galtevel
                 m_audioSource_acc_shofar_A.clip = m_audioClipsAcc[acc] as AudioClip;
                 m_audioSource_acc_shofar_B.clip = m_audioClipsAcc[acc] as AudioClip;
 
-                i = 10;
+                m_measure = 10;
 
                 m_audioSource_Mel_Highrecorder1A.PlayScheduled(m_time);
                 m_audioSource_percs_loud_A.PlayScheduled(m_time);
