@@ -637,11 +637,11 @@ public class QuestsManager : MonoBehaviour
                 }else if (initialPlayerLevel == 3)
                 {
                     // Check how much xp the player still needs to reach next player level
-                    int requiredXPToLevelUp3 = m_playerData.GetNextLevelExperienceRequired(3) - m_playerData.PlayerExperience;
+                    int requiredXPToLevelUp4 = m_playerData.GetNextLevelExperienceRequired(3) - m_playerData.PlayerExperience;
                     
                     // If he still needs less than the xp he is going to give him with this quest and plus the one to upgrade barricade
                     // Then we consider the user
-                    if (requiredXPToLevelUp3 < pq8.RewardAmount + 30)
+                    if (requiredXPToLevelUp4 < pq8.RewardAmount + 30)
                     {
                         SetQuestCompletedForExistingPlayer(questData);
                     }

@@ -34,7 +34,7 @@ namespace RENNOTIA.SceneManager
         /// Static, so preloaded resources outlive this instance and GetResource can reach them.
         /// They are cleared at the start of each load unless KeepResources is set.
         /// </summary>
-        private static Dictionary<string, UnityEngine.Object[]> m_loadedResources = new Dictionary<string, UnityEngine.Object[]>();
+        private static Dictionary<string, UnityEngine.Object[]> s_loadedResources = new Dictionary<string, UnityEngine.Object[]>();
 
         public bool IsLoading { get { return m_loading; } }
 
@@ -153,7 +153,7 @@ namespace RENNOTIA.SceneManager
             {
                 // Cached arrays are dropped before Resources.UnloadUnusedAssets, so the assets
                 // they held can be freed.
-                m_loadedResources.Clear();
+                s_loadedResources.Clear();
                 Resources.UnloadUnusedAssets();
             }
 
@@ -178,8 +178,8 @@ namespace RENNOTIA.SceneManager
                     // LoadAll returns every asset under that Resources path. For a repeated ID the
                     // first array is kept.
                     UnityEngine.Object[] loadedObject = Resources.LoadAll( m_resourcesToLoad[i] );
-                   if( !m_loadedResources.ContainsKey( m_resourcesToLoad[i] ) )
-                        m_loadedResources.Add( m_resourcesToLoad[i], loadedObject );
+                   if( !s_loadedResources.ContainsKey( m_resourcesToLoad[i] ) )
+                        s_loadedResources.Add( m_resourcesToLoad[i], loadedObject );
                 }
             }
 
@@ -225,7 +225,7 @@ namespace RENNOTIA.SceneManager
                 return null;
 
             UnityEngine.Object[] obj;
-            if( m_loadedResources.TryGetValue( resourceID, out obj ) )
+            if( s_loadedResources.TryGetValue( resourceID, out obj ) )
                 return obj;
             
             return null;
