@@ -39,7 +39,7 @@ public abstract class ExampleTest : EngineTest
     }
 }
 
-/// <summary>Jobs 1, 2, 3, 8 and 9: a day's battle from the main menu to the results, as the user plays it.</summary>
+/// <summary>A day's battle from the main menu to the results, as the user plays it.</summary>
 public class BattleTests : ExampleTest
 {
     [Fact]

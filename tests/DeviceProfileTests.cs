@@ -2,7 +2,7 @@ using RENNOTIA.FeatureSupport;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 17: the device's profile chosen, quality settings applied, materials and objects switched.</summary>
+/// <summary>The device's profile chosen, quality settings applied, materials and objects switched.</summary>
 public class DeviceProfileTests : EngineTest
 {
     private static DeviceProfile Profile( EDeviceType type, string[] devices, int minRAM, int minCPU, ShadowQuality shadows, int textureLimit )

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 5, 6 and 7: enemies of the example's zone on its battlefield, while the day's battle runs.</summary>
+/// <summary>Enemies of the example's zone on its battlefield, while the day's battle runs.</summary>
 public class EnemyTests : ExampleTest
 {
     private static Projectile FindMissile()

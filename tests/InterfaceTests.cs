@@ -8,10 +8,10 @@ using UnityEngine.UI;
 using Xunit;
 using static GameSetup;
 
-/// <summary>Jobs 12 (settings), 14 (equip potions), 15 (level-up dialog), 20 (feature unlock) and 21 (notifications).</summary>
+/// <summary>Settings, equip potions, the level-up dialog, feature unlock and notifications.</summary>
 public class InterfaceTests : EngineTest
 {
-    #region Job 12: settings
+    #region Settings
 
     [Fact]
     public void SettingsReachTheMenuMusicAndSoundsAndTheDialogShowsVersionAndPages()
@@ -90,7 +90,7 @@ public class InterfaceTests : EngineTest
     }
     #endregion
 
-    #region Job 14: equip potions
+    #region Equip potions
 
     private static Dialog_EquipPotions LoadPotionsDialog( out UIEquipPotionSlot[] slots )
     {
@@ -197,7 +197,7 @@ public class InterfaceTests : EngineTest
     }
     #endregion
 
-    #region Job 15: level-up dialog
+    #region Level-up dialog
 
     private static AnimationClip LevelUpClip()
     {
@@ -253,7 +253,7 @@ public class InterfaceTests : EngineTest
     }
     #endregion
 
-    #region Job 20: feature unlock by level
+    #region Feature unlock by level
 
     [Fact]
     public void FeaturesUnlockAtTheirLevelWhenThePlayerLevelsUp()
@@ -299,7 +299,7 @@ public class InterfaceTests : EngineTest
     }
     #endregion
 
-    #region Job 21: notifications
+    #region Notifications
 
     [Fact]
     public void NotificationStaysItsTimeEvenWhilePausedAndIsSilentWhileTheResultsPlay()

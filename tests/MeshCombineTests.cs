@@ -2,7 +2,7 @@ using RENNOTIA.CombineMeshes;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 18: CombineChildren, CombineMeshes and CombineObjects merge meshes per material.</summary>
+/// <summary>CombineChildren, CombineMeshes and CombineObjects merge meshes per material.</summary>
 public class MeshCombineTests : EngineTest
 {
     private static Mesh Triangle()

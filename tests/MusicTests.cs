@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static GameSetup;
 
-/// <summary>Job 13: the battle music's compositions on the measure clock, and the menu guitar.</summary>
+/// <summary>The battle music's compositions on the measure clock, and the menu guitar.</summary>
 public class MusicTests : EngineTest
 {
     private const float Measure = 60f / 140f * 4f;

@@ -5,13 +5,13 @@ using UnityEngine.UI;
 using Xunit;
 using static GameSetup;
 
-/// <summary>Jobs 4 (level generation), 10 (player progression and saves) and 22 (debug cheats).</summary>
+/// <summary>Level generation, player progression and saves, and the debug cheats.</summary>
 public class ProgressionTests : EngineTest
 {
     private const GameDataPlayer.ECurrency Soft = GameDataPlayer.ECurrency.Soft;
     private const GameDataPlayer.ECurrency Hard = GameDataPlayer.ECurrency.Hard;
 
-    #region Job 4: level generation
+    #region Level generation
 
     [Fact]
     public void LevelSpendsTheDayScoreOnTheZonesEnemiesAndBringsTheBossOnItsDay()
@@ -63,7 +63,7 @@ public class ProgressionTests : EngineTest
     }
     #endregion
 
-    #region Job 10: progression and saves
+    #region Progression and saves
 
     [Fact]
     public void PlayerProgressIsSavedOnQuitAndComesBackInAFreshWorld()
@@ -200,7 +200,7 @@ public class ProgressionTests : EngineTest
     }
     #endregion
 
-    #region Job 22: debug cheats
+    #region Debug cheats
 
     private static DebugCheats CheatsPanel( out Button rich, out Button levelUp, out Button nextDay )
     {

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static GameSetup;
 
-/// <summary>Job 11: quest progress, notifications, rewards, unlocking and migration of old saves.</summary>
+/// <summary>Quest progress, notifications, rewards, unlocking and migration of old saves.</summary>
 public class QuestTests : EngineTest
 {
     private static string[] Active()

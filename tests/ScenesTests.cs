@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Job 16: scenes shown, closed, loaded and unloaded, and the loading screen's load then show.</summary>
+/// <summary>Scenes shown, closed, loaded and unloaded, and the loading screen's load then show.</summary>
 public class ScenesTests : EngineTest
 {
     private static T Screen<T>( string name ) where T : SceneBase

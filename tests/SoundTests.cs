@@ -3,7 +3,7 @@ using RENNOTIA.Audio;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 19: PlaySound with delay, spawn modes and repeat; StopAllSounds.</summary>
+/// <summary>PlaySound with delay, spawn modes and repeat; StopAllSounds.</summary>
 public class SoundTests : EngineTest
 {
     private static void Groups()

@@ -5,8 +5,8 @@ using RENNOTIA.Native;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 22 and 23 (engine side): debug logging and crash keys, storage paths, DebugObjectEnabler,
-/// CFX_AutoDestructShuriken; and GameplayCamera's change events.</summary>
+/// <summary>Debug tools and effects clean-up (engine side): debug logging and crash keys, storage paths,
+/// DebugObjectEnabler, CFX_AutoDestructShuriken; and GameplayCamera's change events.</summary>
 public class ToolsTests : EngineTest
 {
     [Fact]
