@@ -526,7 +526,7 @@ public class QuestsManager : MonoBehaviour
 
         // These are filled in by earlier quest entries and read by later ones, so quest4 and
         // quest8 must come before quest5 and quest9 in the array. Otherwise the reads below throw.
-        QuestDef pq4 = null, pq8 = null, pq11 = null;
+        QuestDef pq4 = null, pq8 = null;
         for (int i = 0; i < m_progressiveQuests.Length; i++)
         {
             QuestDef questDef = m_progressiveQuests[i];
@@ -658,8 +658,6 @@ public class QuestsManager : MonoBehaviour
             {
                 if (initialPlayerLevel > 4)
                     SetQuestCompletedForExistingPlayer(questData);
-                
-                pq11 = questDef;
             }else if (questDef.ID == "progressive_quest12")
             {
                 if (initialPlayerLevel >= 4)
